@@ -1,13 +1,9 @@
-using BotPlusApp.ModelsVM;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Extensions.Logging;
 using SQLite;
-using CommunityToolkit.Maui.Storage;
 using BotPlusApp.Models;
-using BotPlusApp.ModelsHelper;
-using BotPlusApp.Repositorios;
 
 namespace BotPlusApp.AccesoDB
 {

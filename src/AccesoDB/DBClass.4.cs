@@ -199,7 +199,7 @@ namespace BotPlusApp.AccesoDB
         /// Messages of one medicine. idTipo = 0 returns messages of all types, including 119, 144
         /// and 153.
         /// </summary>
-        public static IEnumerable<MensajesConPicto> GetMensajesAdvertenciasMedicamento(int id, int idTipo, SQLiteConnection db = null)
+        public static IEnumerable<MensajesConPicto> GetMensajesAdvertenciasMedicamento(int id, int idTipo = 0, SQLiteConnection db = null)
         {
             if (db == null)
                 db = GetDB("AdvertenciasDB.db");
@@ -238,7 +238,7 @@ namespace BotPlusApp.AccesoDB
         /// idTipo = 0 leaves the type unfiltered. No duplicate pruning is done here, unlike the
         /// medicine version.
         /// </summary>
-        public static IEnumerable<MensajesConPicto> GetMensajesAdvertenciasPA(int id, int idTipo, SQLiteConnection db = null)
+        public static IEnumerable<MensajesConPicto> GetMensajesAdvertenciasPA(int id, int idTipo = 0, SQLiteConnection db = null)
         {
             if (db == null)
                 db = GetDB("AdvertenciasDB.db");

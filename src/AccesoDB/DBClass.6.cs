@@ -491,7 +491,7 @@ namespace BotPlusApp.AccesoDB
         /// Gathers the documents of the product and of everything related to it, removes repeats
         /// and groups them by type. It returns null, not an empty list, when nothing is found.
         /// </summary>
-        public static IEnumerable<DocumentosDeTipo> GetDocumentosMedicamento(int id, int idTipo, SQLiteConnection db = null)
+        public static IEnumerable<DocumentosDeTipo> GetDocumentosMedicamento(int id, int idTipo = 0, SQLiteConnection db = null)
         {
             //Tenemos que obtener todos los id_principios activos del medicamento, los mensajes y advertencias, códigos de forma farmacéutica, información adicional (servicios adicionales)
             List<MensajesConPicto> mens = GetMensajesAdvertenciasMedicamento(id).ToList();

@@ -1,4 +1,3 @@
-using BotPlusApp.Code;
 using BotPlusApp.Models;
 using Microsoft.Maui.Storage;
 using Newtonsoft.Json;

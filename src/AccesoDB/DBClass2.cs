@@ -13,7 +13,7 @@ namespace BotPlusApp.AccesoDB
         /// <param name="idTipo">3 Multimedia 4 Documentación adicional</param>
         /// <param name="db">Conexión a la db</param>
         /// <returns>Lista de documentos</returns>
-        public static IEnumerable<DocumentosDeTipo> GetDocumentosPA(int id, int idTipo, SQLiteConnection db = null)
+        public static IEnumerable<DocumentosDeTipo> GetDocumentosPA(int id, int idTipo = 0, SQLiteConnection db = null)
         {
             //obtenemos los datos previos para PA
             //mensajes
@@ -153,7 +153,7 @@ namespace BotPlusApp.AccesoDB
         /// <param name="idTipo">3 Multimedia 4 Documentación adicional</param>
         /// <param name="db">Conexión a la db</param>
         /// <returns>Lista de documentos</returns>
-        public static IEnumerable<DocumentosDeTipo> GetDocumentosAso(int idaso, int idTipo, SQLiteConnection db = null)
+        public static IEnumerable<DocumentosDeTipo> GetDocumentosAso(int idaso, int idTipo = 0, SQLiteConnection db = null)
         {
             // Each component of the combination goes through the same collection as
             // GetDocumentosPA. All results build up in one list, so a document shared by two

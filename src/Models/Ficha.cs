@@ -287,7 +287,7 @@ namespace BotPlusApp.Models
         /// Each node holds its children in the same type, so the tree can nest to any depth. A leaf
         /// may have null or an empty sequence here, and code walking the tree must accept both.
         /// </summary>
-        public IEnumerable<ArbolCodigoStrValorAux> hijos { get; set; }
+        public List<ArbolCodigoStrValorAux> hijos { get; set; }
 	}
 
     public class DatabaseInfo

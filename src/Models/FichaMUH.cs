@@ -38,7 +38,7 @@ namespace BotPlusApp.Models
         public float PRef { get; set; }
         public float PVLRef { get; set; }
         public float PVPRef { get; set; }
-        public IEnumerable<DatoFarmaceutico> DatosF { get; set; }
+        public List<DatoFarmaceutico> DatosF { get; set; }
         public IEnumerable<DatoFarmaceutico> DatosAuto { get; set; }
         public IEnumerable<DatoFarmaceutico> DatosNac { get; set; }
         public string Financiado { get; set; }
@@ -348,7 +348,7 @@ namespace BotPlusApp.Models
         /// Several source text ids merged into one epigraph. IdTexto holds a single id and is kept
         /// separately.
         /// </summary>
-        public IEnumerable<int> IdsTextos { get; set; }
+        public List<int> IdsTextos { get; set; }
     }
 
     public class Patologia
@@ -367,7 +367,7 @@ namespace BotPlusApp.Models
     public class InfoMedicamento
     {
         public string Descripcion { get; set; }
-        public IEnumerable<EpigrafeTexto> Textos { get; set; }
+        public List<EpigrafeTexto> Textos { get; set; }
         public IEnumerable<MensajesDeTipo> Advertencias { get; set; }
         public IEnumerable<DocumentosDeTipo> InfoAdicional { get; set; }
     }
@@ -487,8 +487,8 @@ namespace BotPlusApp.Models
 
     public class FichaMUH_Identificacion
     {
-        public IEnumerable<string> Titulos { get; set; }
-        public IEnumerable<DatosIdentificacion> Identificaciones { get; set; }
+        public List<string> Titulos { get; set; }
+        public List<DatosIdentificacion> Identificaciones { get; set; }
     }
     /// <summary>
     /// Valores lines up by position with FichaMUH_Identificacion.Titulos. The two lists must have
@@ -497,7 +497,7 @@ namespace BotPlusApp.Models
     public class DatosIdentificacion
     {
         public string URLForma { get; set; }
-        public IEnumerable<string> Valores { get; set; }
+        public List<string> Valores { get; set; }
     }
     public class RegistroIdentificacion
     {

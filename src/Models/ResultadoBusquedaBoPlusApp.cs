@@ -47,7 +47,7 @@ namespace BotPlusApp.Models
         /// <summary>
         /// Null when the payload omits the list. Check for null before enumerating.
         /// </summary>
-        public IEnumerable<int> ListaIntolerancias { get; set; }
+        public List<int> ListaIntolerancias { get; set; }
     }
 
     /// <summary>
