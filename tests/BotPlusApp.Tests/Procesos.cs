@@ -1,0 +1,158 @@
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json;
+using Microsoft.Playwright;
+
+namespace BotPlusApp.Tests;
+
+/// <summary>A program of the repo (host or server stand-in) run as a user runs it, with its output kept.</summary>
+public class Proceso : IDisposable
+{
+	readonly Process proceso;
+	readonly List<string> lineas = new();
+	int leidas;
+
+	public Proceso(string proyecto, string dll, string argumentos, Dictionary<string, string> entorno = null)
+	{
+		string config = new DirectoryInfo(AppContext.BaseDirectory).Parent!.Name;
+		string ruta = Path.Combine(Raiz, "stubs", proyecto, "bin", config, "net10.0", dll);
+		var info = new ProcessStartInfo("dotnet", $"\"{ruta}\" {argumentos}")
+		{
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
+		};
+		foreach (var e in entorno ?? new())
+			info.Environment[e.Key] = e.Value;
+		proceso = Process.Start(info)!;
+		proceso.OutputDataReceived += (_, e) => { if (e.Data != null) lock (lineas) { lineas.Add(e.Data); Monitor.PulseAll(lineas); } };
+		proceso.ErrorDataReceived += (_, e) => { if (e.Data != null) lock (lineas) lineas.Add("STDERR: " + e.Data); };
+		proceso.BeginOutputReadLine();
+		proceso.BeginErrorReadLine();
+	}
+
+	public static string Raiz
+	{
+		get
+		{
+			var d = new DirectoryInfo(AppContext.BaseDirectory);
+			while (!File.Exists(Path.Combine(d!.FullName, "BotPlusApp.sln"))) d = d.Parent;
+			return d.FullName;
+		}
+	}
+
+	public static int PuertoLibre()
+	{
+		var l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int p = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return p;
+	}
+
+	public string Salida { get { lock (lineas) return string.Join("\n", lineas); } }
+
+	/// <summary>Waits for the next output line (after the last one waited for) that contains texto.</summary>
+	public string Espera(string texto, int segundos = 30)
+	{
+		var fin = DateTime.UtcNow.AddSeconds(segundos);
+		lock (lineas)
+		{
+			while (true)
+			{
+				for (; leidas < lineas.Count; leidas++)
+					if (lineas[leidas].Contains(texto))
+						return lineas[leidas++];
+				var queda = fin - DateTime.UtcNow;
+				if (queda <= TimeSpan.Zero || proceso.HasExited && leidas >= lineas.Count)
+					throw new TimeoutException($"'{texto}' not seen. Output:\n{string.Join("\n", lineas)}");
+				Monitor.Wait(lineas, queda < TimeSpan.FromMilliseconds(200) ? queda : TimeSpan.FromMilliseconds(200));
+			}
+		}
+	}
+
+	public void Envia(string linea)
+	{
+		proceso.StandardInput.WriteLine(linea);
+		proceso.StandardInput.Flush();
+	}
+
+	public bool Termino(int segundos) => proceso.WaitForExit(segundos * 1000);
+
+	public virtual void Dispose()
+	{
+		try { if (!proceso.HasExited) proceso.Kill(true); } catch { }
+		proceso.Dispose();
+	}
+}
+
+/// <summary>The server stand-in on a free port of this machine.</summary>
+public sealed class Servidor : Proceso
+{
+	public string Url { get; }
+
+	Servidor(int puerto, string argumentos) : base("Server", "BotPlusServer.dll", $"--port {puerto} {argumentos}")
+	{
+		Url = $"http://127.0.0.1:{puerto}/api/botplusapi/login/";
+	}
+
+	public static Servidor Inicia(string argumentos = "--user ana:secreto")
+	{
+		var s = new Servidor(PuertoLibre(), argumentos);
+		s.Espera("SERVER: listening");
+		return s;
+	}
+}
+
+/// <summary>The app on the host stand-in, with its page driven over Chromium's debugging port.</summary>
+public sealed class App : Proceso
+{
+	public string Datos { get; }
+	public IPage Pagina { get; private set; }
+	IPlaywright playwright;
+	Microsoft.Playwright.IBrowser navegador;
+
+	App(string datos, int puerto, string argumentos, string urlServicio)
+		: base("Host", "BotPlusHost.dll", $"--data \"{datos}\" --debug-port {puerto} {argumentos}",
+			new() { ["BOTPLUS_URL_AUTENTICACION"] = urlServicio, ["DISPLAY"] = "" })
+	{
+		Datos = datos;
+	}
+
+	/// <summary>Starts the app with these stored preferences and, if given, the database zip installed.</summary>
+	public static async Task<App> Inicia(Dictionary<string, string> preferencias = null, string urlServicio = null,
+		string argumentos = "", string datos = null, bool esperaPagina = true)
+	{
+		datos ??= Directory.CreateTempSubdirectory("botplus-test-").FullName;
+		if (preferencias != null)
+			File.WriteAllText(Path.Combine(datos, "preferences.json"), JsonSerializer.Serialize(preferencias));
+		int puerto = PuertoLibre();
+		var app = new App(datos, puerto, argumentos, urlServicio ?? $"http://127.0.0.1:{PuertoLibre()}/api/botplusapi/login/");
+		app.Espera("HOST: started");
+		app.playwright = await Microsoft.Playwright.Playwright.CreateAsync();
+		app.navegador = await app.playwright.Chromium.ConnectOverCDPAsync($"http://127.0.0.1:{puerto}");
+		app.Pagina = app.navegador.Contexts[0].Pages[0];
+		if (esperaPagina)
+			await app.Pagina.WaitForFunctionAsync("() => location.pathname === '/build/index.html' && window.user !== undefined");
+		return app;
+	}
+
+	/// <summary>Sends a query from the page as its controls do, and waits for its answer.</summary>
+	public async Task<JsonElement> Consulta(string fn, string args = "")
+	{
+		await Pagina.EvaluateAsync("() => { window.ultimaRespuesta = null; }");
+		await Pagina.SelectOptionAsync("#fn", fn);
+		await Pagina.FillAsync("#args", args);
+		await Pagina.ClickAsync("#consultar");
+		await Pagina.WaitForFunctionAsync($"() => window.ultimaRespuesta && window.ultimaRespuesta.fn === '{fn}'");
+		return await Pagina.EvaluateAsync("() => window.ultimaRespuesta.datos") ?? default;
+	}
+
+	public override void Dispose()
+	{
+		try { navegador?.CloseAsync().Wait(2000); } catch { }
+		playwright?.Dispose();
+		base.Dispose();
+		try { Directory.Delete(Datos, true); } catch { }
+	}
+}
