@@ -42,7 +42,9 @@ public partial class MainPage : ContentPage
         botplusView.EvaluateJavaScriptAsync(jsfunc);
         return true;
     }
-    string URLAutenticacion = "https://botplusweb.example/api/botplusapi/login/";
+    // BOTPLUS_URL_AUTENTICACION points the service at another address (such as the server
+    // stand-in on this machine); the default is the service's own.
+    string URLAutenticacion = Environment.GetEnvironmentVariable("BOTPLUS_URL_AUTENTICACION") ?? "https://botplusweb.example/api/botplusapi/login/";
 
     /// <summary>
     /// The position in this array plus one is the province id stored in preferences. The order must
