@@ -146,3 +146,13 @@ sealed class ManejadorWebView : ManejadorVista, IWebViewDelegate
 		base.Invoke(command, args);
 	}
 }
+
+/// <summary>Named font sizes (FontSize="Subtitle" and the like), as a platform gives them.</summary>
+sealed class TamanosFuente : IFontNamedSizeService
+{
+	public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+	{
+		NamedSize.Micro => 10, NamedSize.Small or NamedSize.Caption => 12, NamedSize.Medium or NamedSize.Body => 16,
+		NamedSize.Large or NamedSize.Subtitle => 20, NamedSize.Title => 24, _ => 14,
+	};
+}

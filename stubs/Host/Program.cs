@@ -3,6 +3,7 @@
 // main-thread loop. Options: --data DIR (preferences, app data and cache; default ~/.botplus-host),
 // --offline (no Internet), --debug-port N (Chromium's remote debugging on 127.0.0.1),
 // --chromium PATH. Console commands: back, rotate [landscape|portrait], tap, screenshot FILE, quit.
+using System.Reflection;
 using BotPlusApp;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
@@ -50,6 +51,7 @@ public static class Programa
 
 	static void Arranca(Consola consola)
 	{
+		DependencyService.RegisterSingleton<IFontNamedSizeService>(new TamanosFuente());
 		var mauiApp = MauiProgram.CreateMauiApp();
 		var servicios = new ServiciosHost(mauiApp.Services, hilo, consola);
 		var app = servicios.GetRequiredService<IApplication>();
@@ -60,9 +62,17 @@ public static class Programa
 		ventana.Created();
 		ventana.Activated();
 
+		// A platform subscribes the window to alerts when the window's page gets its handler; the
+		// Shell has none here, so the window is subscribed as a platform does.
+		var alertas = typeof(Window).GetProperty("AlertManager", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(ventana);
+		alertas.GetType().GetMethod("Subscribe", Type.EmptyTypes)!.Invoke(alertas, null);
 		var shell = (Shell)((Window)ventana).Page;
 		shell.DescendantAdded += (_, e) => DaManejador(e.Element as Page);
-		shell.Navigated += (_, _) => DaManejador(shell.CurrentPage);
+		shell.Navigated += (_, _) =>
+		{
+			DaManejador(shell.CurrentPage);
+			Consola.Escribe("NAVIGATED: " + shell.CurrentPage?.GetType().Name);
+		};
 		var contenido = ((IShellContentController)shell.CurrentItem.CurrentItem.CurrentItem).GetOrCreateContent();
 		DaManejador(contenido);
 		Consola.Escribe("HOST: started");

@@ -40,6 +40,8 @@ long tamZip = new FileInfo(zip).Length;
 var dispositivos = new ConcurrentDictionary<string, (string Dispositivo, string Token)>(StringComparer.OrdinalIgnoreCase);
 string Dispositivo(IFormCollection f) => $"{f["Plataforma"]}|{f["Fabricante"]}|{f["Modelo"]}|{f["Nombre"]}";
 
+// The app reads the answers with System.Text.Json, case-sensitive: names stay as written.
+var json = new JsonSerializerOptions();
 var builder = WebApplication.CreateBuilder();
 builder.Logging.ClearProviders();
 builder.WebHost.UseUrls($"http://127.0.0.1:{puerto}");
@@ -52,7 +54,7 @@ app.MapPost(api + "BotPlusAppAuthenticate", async (HttpRequest req) =>
 	var f = await req.ReadFormAsync();
 	string user = f["Username"];
 	if (user == null || !usuarios.TryGetValue(user, out var pass) || pass != f["Password"])
-		return Results.Json(new { botPlusUser = (object)null, Token = (string)null, Status = 1, Mensaje = "Usuario o contraseña incorrectos" });
+		return Results.Json(new { botPlusUser = (object)null, Token = (string)null, Status = 1, Mensaje = "Usuario o contraseña incorrectos" }, json);
 	string token = Guid.NewGuid().ToString("N");
 	dispositivos[user] = (Dispositivo(f), token);
 	Console.WriteLine($"LOGIN: {user} from {Dispositivo(f)}");
@@ -60,7 +62,7 @@ app.MapPost(api + "BotPlusAppAuthenticate", async (HttpRequest req) =>
 	{
 		botPlusUser = new { Username = user, idCCAA = 0, CCAA = "", idProvincia = 0, Provincia = "", SessionStatus = 0, Rol = "Usuario", HaAceptadoLicencia = true },
 		Token = token, Status = 0, Mensaje = "",
-	});
+	}, json);
 });
 
 app.MapPost(api + "BotPlusAppCheckDevice", async (HttpRequest req) =>
@@ -71,14 +73,14 @@ app.MapPost(api + "BotPlusAppCheckDevice", async (HttpRequest req) =>
 	Console.WriteLine($"CHECKDEVICE: {user} {(registrado ? "ok" : "not registered")}");
 	return Results.Json(registrado
 		? new { Estado = 0, Mensaje = "", Info = "" }
-		: new { Estado = 1, Mensaje = "Este dispositivo no está registrado para el usuario.", Info = "" });
+		: new { Estado = 1, Mensaje = "Este dispositivo no está registrado para el usuario.", Info = "" }, json);
 });
 
 app.MapGet(api + "BotPlusAppLastDatabase", () => Results.Json(new
 {
 	URL = raiz + "/descargas/bbdd.zip", Timestamp = timestamp, Fecha = fecha, DatabaseSize = (int)tamZip, ZipSize = (int)tamZip,
 	LogDescarga = true, UrlLogDescarga = raiz + "/api/botplusapi/problema",
-}));
+}, json));
 
 app.MapGet("/descargas/bbdd.zip", () => Results.File(zip, "application/zip"));
 
