@@ -137,6 +137,16 @@ public sealed class App : Proceso
 		return app;
 	}
 
+	/// <summary>A data folder with the server's databases installed, as a download leaves it.</summary>
+	public static string DatosConBase(long timestamp = 1, string fecha = "01/11/2026")
+	{
+		string datos = Directory.CreateTempSubdirectory("botplus-test-").FullName;
+		string appData = Path.Combine(datos, "appdata");
+		BotPlusServer.BaseDatos.Construye(Path.Combine(Raiz, "stubs", "Server", "sql"), Path.Combine(appData, "db"));
+		File.WriteAllText(Path.Combine(appData, "bbddinfo.json"), JsonSerializer.Serialize(new { Timestamp = timestamp, Fecha = fecha }));
+		return datos;
+	}
+
 	/// <summary>Sends a query from the page as its controls do, and waits for its answer.</summary>
 	public async Task<JsonElement> Consulta(string fn, string args = "")
 	{
