@@ -1222,7 +1222,7 @@ public partial class MainPage : ContentPage
                             if (splitted.Length > 3)
                             {
                                 int idAso = Convert.ToInt32(splitted[3]);
-                                resjson = JsonConvert.SerializeObject(DBClass.GetInterferenciasASO(idAso).ToList());
+                                resjson = JsonConvert.SerializeObject(DBClass.GetInterferenciasASO(idAso)?.ToList());
                             }
                             break;
                         }
@@ -1502,7 +1502,7 @@ public partial class MainPage : ContentPage
                                 int idLab = Convert.ToInt32(splitted[6]);
                                 long dashini = Convert.ToInt64(splitted[7]);
                                 long dashfin = Convert.ToInt64(splitted[8]);
-                                conj.Resultados = DBClass.GetMedsConAlertasCalidad(pharse, formafarms, idPA, idLab, dashini, dashfin).ToList();
+                                conj.Resultados = DBClass.GetMedsConAlertasCalidad(pharse, formafarms, idLab, idPA, dashini, dashfin).ToList();
                                 conj.Titulo = "Medicamentos con lotes retirados por alertas de calidad";
                                 resjson = JsonConvert.SerializeObject(conj);
                             }

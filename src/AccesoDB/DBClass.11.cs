@@ -389,8 +389,9 @@ namespace BotPlusApp.AccesoDB
         public static IEnumerable<ResultadoBusquedaBoPlusApp> RellenaIntoleranciasMed(IEnumerable<ResultadoBusquedaBoPlusApp> res)
         {
             // Loads every intolerance pair and keeps only those whose CodigoX is one of the result
-            // ids. Each kept pair appends its CodigoY to the first result with that id. A repeated
-            // pair adds the code twice, and a second result with the same id gets nothing.
+            // ids. Each kept pair appends its CodigoY to the first result with that id, once only,
+            // so a second fill of the same list adds nothing; a second result with the same id gets
+            // nothing.
             foreach (CodigoCodigo intolerancia in GetListaIdsMedicamentosIntolerancias().ToList().Where(intolerancia => res.AsEnumerable().Any(item => item.Id == intolerancia.CodigoX)).ToList())
             {
                 ResultadoBusquedaBoPlusApp aux = res.First(x => x.Id == intolerancia.CodigoX);
@@ -399,7 +400,8 @@ namespace BotPlusApp.AccesoDB
                 {
                     aux.ListaIntolerancias = new List<int>();
                 }
-                aux.ListaIntolerancias.Add(Convert.ToInt32(intolerancia.CodigoY));
+                if (!aux.ListaIntolerancias.Contains(Convert.ToInt32(intolerancia.CodigoY)))
+                    aux.ListaIntolerancias.Add(Convert.ToInt32(intolerancia.CodigoY));
             }
             return res;
         }
@@ -413,7 +415,8 @@ namespace BotPlusApp.AccesoDB
                 {
                     aux.ListaIntolerancias = new List<int>();
                 }
-                aux.ListaIntolerancias.Add(Convert.ToInt32(intolerancia.CodigoY));
+                if (!aux.ListaIntolerancias.Contains(Convert.ToInt32(intolerancia.CodigoY)))
+                    aux.ListaIntolerancias.Add(Convert.ToInt32(intolerancia.CodigoY));
             }
             return res;
         }
@@ -585,8 +588,8 @@ namespace BotPlusApp.AccesoDB
             if (ini > 0) sini = ToDateString(FromTimeStamp(ini));
             if (fin > 0)
             {
-                //La fecha de fin, se considera hasta el dia final, por eso se suman 86399 segundos
-                fin += 86399;
+                //La fecha de fin, se considera hasta el dia final (el limite es exclusivo), por eso se suma un dia
+                fin += 86400;
                 sfin = ToDateString(FromTimeStamp(fin));
             }
             return GetDocumentosByTipos(tipos, 0, sini, sfin, id);

@@ -438,7 +438,7 @@ namespace BotPlusApp.AccesoDB
             }
 
             InfoMedicamento retorno = new InfoMedicamento { Advertencias = new List<MensajesDeTipo>() };
-            retorno.Advertencias.ToList().Add(mensajesDeTipo);
+            ((List<MensajesDeTipo>)retorno.Advertencias).Add(mensajesDeTipo);
             retorno.Textos = eptlist;
             return retorno;
         }

@@ -461,7 +461,7 @@ namespace BotPlusApp.AccesoDB
         /// </summary>
         public static DocumentosDeTipo GetVideosMedicamento(int id)
         {
-            List<DocumentosDeTipo> dtipo = GetDocumentosMedicamento(id, 60).ToList();
+            List<DocumentosDeTipo> dtipo = GetDocumentosMedicamento(id, 60)?.ToList();
             if (dtipo != null && dtipo.Count > 0)
             {
                 return dtipo[0];
@@ -470,7 +470,7 @@ namespace BotPlusApp.AccesoDB
         }
         public static DocumentosDeTipo GetVideosPA(int id)
         {
-            List<DocumentosDeTipo> dtipo = GetDocumentosPA(id, 60).ToList();
+            List<DocumentosDeTipo> dtipo = GetDocumentosPA(id, 60)?.ToList();
             if (dtipo != null && dtipo.Count > 0)
             {
                 return dtipo[0];
@@ -479,7 +479,7 @@ namespace BotPlusApp.AccesoDB
         }
         public static DocumentosDeTipo GetVideosAso(int id)
         {
-            List<DocumentosDeTipo> dtipo = GetDocumentosAso(id, 60).ToList();
+            List<DocumentosDeTipo> dtipo = GetDocumentosAso(id, 60)?.ToList();
             if (dtipo != null && dtipo.Count > 0)
             {
                 return dtipo[0];

@@ -158,6 +158,8 @@ namespace BotPlusApp.AccesoDB
                 if (ficha != null)
                 {                    
                     ficha.Apartados = new List<Apartado>();                    
+                    ficha.Sinonimias = GetSinonimiasPAT(id, db);
+                    ficha.DatosJerarquia = new JerarquiaInfo { NivelSuperior = GetNivelSuperiorPAT(id, db), NivelInferior = GetNivelInferiorPAT(id, db) };
                 }
                 return ficha;
             }

@@ -1,0 +1,7 @@
+-- ApartadosDB.db: sample data for the server stand-in
+CREATE TABLE Apartados (CodApartado TEXT PRIMARY KEY, Titulo TEXT, Orden INTEGER);
+INSERT INTO Apartados VALUES ('FGEN','Ficha general',2),('COMP','Composición',3),('GRUP','Grupos terapéuticos',4),('TEXT','Textos',5),('ADV','Advertencias',6),('CONS','Conservación',7),('PEXT','Precaución extrema',8),('IDEN','Identificación',9),('ANA','Análisis clínicos',10),('FGENE','Farmacogenética',11),('ALER','Alertas de calidad',12),('PSUM','Problemas de suministro',13),('INT','Interacciones',20),('HIST','Histórico',30),('INFO','Información adicional',40),('VID','Vídeos',41);
+CREATE TABLE ApartadosMed (IdMed INTEGER, CodApartado TEXT);
+INSERT INTO ApartadosMed VALUES (101,'FGEN'),(101,'COMP'),(101,'GRUP'),(101,'TEXT'),(101,'ADV'),(101,'CONS'),(101,'PEXT'),(101,'IDEN'),(101,'ANA'),(101,'FGENE'),(101,'ALER'),(101,'PSUM'),(101,'INT'),(101,'HIST'),(101,'INFO'),(101,'VID'),(102,'COMP'),(102,'TEXT'),(102,'ADV'),(102,'ALER'),(103,'COMP'),(103,'TEXT'),(103,'PEXT'),(104,'COMP'),(104,'ADV'),(105,'COMP'),(105,'TEXT'),(106,'COMP'),(106,'TEXT'),(106,'ADV'),(901,'FGEN'),(901,'COMP'),(901,'TEXT'),(902,'COMP'),(902,'TEXT'),(902,'IDEN');
+CREATE TABLE ApartadosPA (Id INTEGER, CodApartado TEXT);
+INSERT INTO ApartadosPA VALUES (1,'FGEN'),(1,'GRUP'),(1,'TEXT'),(1,'ADV'),(1,'ANA'),(1,'INT'),(1,'INFO'),(1,'VID'),(2,'FGEN'),(2,'GRUP'),(2,'TEXT'),(2,'ADV'),(2,'FGENE'),(2,'INT'),(2,'INFO'),(3,'GRUP'),(3,'TEXT'),(3,'ADV');

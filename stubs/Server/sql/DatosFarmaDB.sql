@@ -1,0 +1,9 @@
+-- DatosFarmaDB.db: sample data for the server stand-in
+CREATE TABLE DatosFarma (CodigoDato TEXT PRIMARY KEY, Dato TEXT);
+INSERT INTO DatosFarma VALUES ('R','Medicamento sujeto a prescripción médica'),('EFG','Medicamento genérico'),('SNS','Financiado por el Sistema Nacional de Salud'),('TLD','Tratamiento de larga duración (aportación reducida)'),('H','Medicamento de uso hospitalario'),('EC','Medicamento de especial control médico'),('PN','Precio notificado'),('FM','Fórmula magistral'),('PO','Preparado oficinal'),('FM_FI','Fórmula magistral financiada'),('FM_PI','Fórmula magistral pendiente de inclusión en la financiación'),('FM_EX','Fórmula magistral excluida de la financiación'),('FM_AR','Fórmula magistral con aportación reducida'),('FM_AN','Fórmula magistral con aportación normal'),('CPD','Tributa con cupón precinto diferenciado'),('VA','Requiere visado de la comunidad autónoma'),('DA','Dispensación en farmacias autorizadas por la comunidad autónoma');
+CREATE TABLE PictogramasDF (CodigoDato TEXT PRIMARY KEY, Archivo TEXT);
+INSERT INTO PictogramasDF VALUES ('R','receta.png'),('EFG','generico.png'),('TLD','tld.png'),('H','hospitalario.png'),('EC','especial_control.png'),('FM','formula_magistral.png'),('VA','visado.png');
+CREATE TABLE DatosNacionales (Id INTEGER, CodigoDato TEXT);
+INSERT INTO DatosNacionales VALUES (101,'R'),(101,'EFG'),(101,'SNS'),(101,'TLD'),(102,'R'),(102,'EFG'),(102,'SNS'),(103,'R'),(103,'EFG'),(103,'H'),(104,'R'),(104,'PN'),(105,'R'),(105,'EC'),(106,'R'),(106,'EFG'),(106,'SNS'),(106,'PN'),(901,'FM'),(901,'R'),(901,'CPD'),(902,'PO');
+CREATE TABLE DatosAutonomicos (Id INTEGER, IdCCAA INTEGER, CodigoDato TEXT);
+INSERT INTO DatosAutonomicos VALUES (101,5,'VA'),(101,6,'VA'),(101,10,'DA'),(101,13,'VA'),(101,13,'DA'),(102,13,'DA'),(105,10,'VA'),(901,13,'FM_FI'),(901,13,'FM_AR'),(901,5,'FM_EX'),(901,16,'FM_FI'),(902,13,'FM_PI'),(902,13,'FM_AN'),(902,5,'FM_PI'),(902,16,'FM_AN');
