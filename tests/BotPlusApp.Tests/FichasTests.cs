@@ -1,0 +1,142 @@
+using System.Text.Json;
+using Xunit;
+
+namespace BotPlusApp.Tests;
+
+[Collection("app")]
+public class FichasTests : IClassFixture<AppConBase>
+{
+	readonly App app;
+	public FichasTests(AppConBase fixture) => app = fixture.App;
+
+	/// <summary>Searches, clicks the result whose name starts with nombre, and returns the card shown.</summary>
+	async Task<JsonElement> AbreDesdeBusqueda(string texto, string nombre, string fn)
+	{
+		await app.Pagina.FillAsync("#texto", texto);
+		await app.Pagina.EvaluateAsync("() => { window.ultimaRespuesta = null; }");
+		await app.Pagina.ClickAsync("#buscar");
+		await app.Pagina.WaitForFunctionAsync("() => window.ultimaRespuesta && window.ultimaRespuesta.fn === 'MedsByName'");
+		await app.Pagina.EvaluateAsync("() => { window.ultimaRespuesta = null; }");
+		await app.Pagina.Locator("#resultados li", new() { HasTextRegex = new System.Text.RegularExpressions.Regex("^" + System.Text.RegularExpressions.Regex.Escape(nombre)) }).First.ClickAsync();
+		await app.Pagina.WaitForFunctionAsync($"() => window.ultimaRespuesta && window.ultimaRespuesta.fn === '{fn}'");
+		return await app.Pagina.EvaluateAsync("() => window.ultimaRespuesta.datos") ?? default;
+	}
+
+	/// <summary>Clicks each section button of the card shown and returns the answers by section.</summary>
+	async Task<Dictionary<string, JsonElement>> Secciones()
+	{
+		var res = new Dictionary<string, JsonElement>();
+		foreach (var nombre in await app.Pagina.Locator("#secciones button").AllTextContentsAsync())
+		{
+			await app.Pagina.EvaluateAsync("() => { window.ultimaRespuesta = null; }");
+			await app.Pagina.Locator("#secciones button", new() { HasTextString = nombre }).First.ClickAsync();
+			await app.Pagina.WaitForFunctionAsync($"() => window.ultimaRespuesta && window.ultimaRespuesta.fn === '{nombre}'");
+			res[nombre] = await app.Pagina.EvaluateAsync("() => window.ultimaRespuesta.datos") ?? default;
+		}
+		return res;
+	}
+
+	static void Lleno(JsonElement e, string seccion)
+	{
+		Assert.True(e.ValueKind == JsonValueKind.Object || e.ValueKind == JsonValueKind.Array, seccion + ": " + e.ValueKind);
+		Assert.True(e.ValueKind == JsonValueKind.Object ? e.EnumerateObject().Any(p => p.Value.ValueKind != JsonValueKind.Null) : e.GetArrayLength() > 0, seccion + " empty");
+	}
+
+	[Fact]
+	public async Task FichaMedicamento_ConPreciosAgrupacionesYSecciones()
+	{
+		var ficha = await AbreDesdeBusqueda("ibuprofeno cinfa", "IBUPROFENO CINFA", "GetFicha");
+		Assert.Equal(101, ficha.GetProperty("Id").GetInt64());
+		Assert.Equal("CINFA, S.A.", ficha.GetProperty("Laboratorio").GetProperty("Nombre").GetString());
+		Assert.Equal("AH1001", ficha.GetProperty("AgrupacionNacional").GetProperty("Codigo").GetString());
+		Assert.NotEqual(JsonValueKind.Null, ficha.GetProperty("FormaFarma").ValueKind);
+		Assert.NotEqual(JsonValueKind.Null, ficha.GetProperty("EstadoAuto").ValueKind);
+		Assert.NotEmpty(ficha.GetProperty("DatosF").EnumerateArray());
+		Assert.NotNull(ficha.GetProperty("UrlFichaTecnica").GetString());
+		Assert.NotNull(ficha.GetProperty("UrlProspecto").GetString());
+		Assert.NotNull(ficha.GetProperty("UrlImagenFormaF").GetString());
+		var secciones = await Secciones();
+		Assert.Equal(14, secciones.Count);
+		foreach (var s in secciones)
+			Lleno(s.Value, s.Key);
+		var grupos = secciones["GetGrupos"];
+		Assert.Equal("M01AE01", grupos.GetProperty("GATCNivel5").GetProperty("Codigo").GetString());
+		Assert.NotEqual(JsonValueKind.Null, grupos.GetProperty("GATCNivel1").ValueKind);
+		Assert.NotEqual(JsonValueKind.Null, grupos.GetProperty("GVTM").ValueKind);
+		var ident = secciones["GetIdentificacion"];
+		foreach (var fila in ident.GetProperty("Identificaciones").EnumerateArray())
+			Assert.Equal(ident.GetProperty("Titulos").GetArrayLength(), fila.GetProperty("Valores").GetArrayLength());
+	}
+
+	[Fact]
+	public async Task FichaPrincipioActivo_YSusSecciones()
+	{
+		var ficha = await AbreDesdeBusqueda("ibuprofeno", "IBUPROFENO [PAH]", "GetFichaPA");
+		Assert.Equal(1, ficha.GetProperty("Id").GetInt32());
+		foreach (var s in await Secciones())
+			Lleno(s.Value, s.Key);
+	}
+
+	[Fact]
+	public async Task FichaAsociacion_YSusSecciones()
+	{
+		var ficha = await AbreDesdeBusqueda("ibuprofeno paracetamol", "IBUPROFENO + PARACETAMOL", "GetFichaASO");
+		Assert.Equal(501, ficha.GetProperty("Id").GetInt32());
+		foreach (var s in await Secciones())
+			Lleno(s.Value, s.Key);
+	}
+
+	[Fact]
+	public async Task FichaEnfermedad_ConSinonimosYNiveles()
+	{
+		var ficha = await AbreDesdeBusqueda("ulcera peptica", "Úlcera péptica", "GetFichaENF");
+		Assert.Equal(303, ficha.GetProperty("Id").GetInt32());
+		Assert.NotEmpty(ficha.GetProperty("Sinonimias").EnumerateArray());
+		Assert.NotEmpty(ficha.GetProperty("DatosJerarquia").GetProperty("NivelSuperior").EnumerateArray());
+		Assert.NotEmpty(ficha.GetProperty("DatosJerarquia").GetProperty("NivelInferior").EnumerateArray());
+		foreach (var s in await Secciones())
+			Lleno(s.Value, s.Key);
+	}
+
+	[Fact]
+	public async Task FichaFormulaMagistral()
+	{
+		var conj = await app.Consulta("FormulasMag");
+		Assert.Contains(conj.GetProperty("Resultados").EnumerateArray(), r => r.GetProperty("Id").GetInt64() == 901);
+		await app.Pagina.EvaluateAsync("() => { window.ultimaRespuesta = null; }");
+		await app.Pagina.Locator("#resultados li", new() { HasTextString = "IBUPROFENO 5% GEL" }).First.ClickAsync();
+		await app.Pagina.WaitForFunctionAsync("() => window.ultimaRespuesta && window.ultimaRespuesta.fn === 'GetFichaFM'");
+		var ficha = await app.Pagina.EvaluateAsync("() => window.ultimaRespuesta.datos") ?? default;
+		Assert.Equal(901, ficha.GetProperty("Id").GetInt64());
+		Assert.Equal("FM", ficha.GetProperty("CodTipoRegistro").GetString());
+	}
+
+	[Theory]
+	[InlineData("GetLaboratorios")]
+	[InlineData("GetAgrupacionesNacional")]
+	[InlineData("GetAgrupacionesAuto")]
+	[InlineData("GetFormasFarma")]
+	[InlineData("GetActividadesF")]
+	[InlineData("GetActividadesM")]
+	[InlineData("GetListaAnalisis")]
+	[InlineData("GetGruposATC")]
+	[InlineData("GetMedicamentosYPAs")]
+	[InlineData("GetDatosFormAC")]
+	[InlineData("AlertasYNotas")]
+	public async Task Catalogos_YAlertasYNotas(string fn)
+	{
+		await app.Pagina.FillAsync("#idProv", "28");
+		await app.Pagina.ClickAsync("#guardaProv");
+		await app.Pagina.WaitForFunctionAsync("() => window.user.botPlusUser.idProvincia === 28");
+		Lleno(await app.Consulta(fn), fn);
+	}
+
+	[Fact]
+	public async Task MedicamentosConAlertasDeCalidad_SoloLotesVigentes()
+	{
+		var conj = await app.Consulta("GetMedicamentosAC", "&&0&0&0&0");
+		var ids = conj.GetProperty("Resultados").EnumerateArray().Select(r => r.GetProperty("Id").GetInt64()).ToList();
+		Assert.Contains(101L, ids);
+		Assert.DoesNotContain(102L, ids);
+	}
+}
