@@ -132,6 +132,15 @@ public class FichasTests : IClassFixture<AppConBase>
 	}
 
 	[Fact]
+	public async Task AlertasYNotasPorFechas_IncluyeElDiaFinal()
+	{
+		// 20/11/2024 to 03/12/2024 (Unix seconds, UTC), any view.
+		var conj = await app.Consulta("GetDocumentos", "1732060800&1733184000&0");
+		var fechas = conj.GetProperty("Resultados").EnumerateArray().Select(d => d.GetProperty("Fecha").GetString()).ToList();
+		Assert.Equal(new[] { "20241203", "20241120" }, fechas);
+	}
+
+	[Fact]
 	public async Task MedicamentosConAlertasDeCalidad_SoloLotesVigentes()
 	{
 		var conj = await app.Consulta("GetMedicamentosAC", "&&0&0&0&0");
