@@ -82,8 +82,20 @@ public class FichasTests : IClassFixture<AppConBase>
 	{
 		var ficha = await AbreDesdeBusqueda("ibuprofeno paracetamol", "IBUPROFENO + PARACETAMOL", "GetFichaASO");
 		Assert.Equal(501, ficha.GetProperty("Id").GetInt32());
-		foreach (var s in await Secciones())
+		var secciones = await Secciones();
+		foreach (var s in secciones)
 			Lleno(s.Value, s.Key);
+		// The components' warnings: each type once, each message once, one message of types 102 and 103.
+		var tipos = secciones["GetAdvertenciasASO"].EnumerateArray().ToList();
+		Assert.Equal(tipos.Count, tipos.Select(t => t.GetProperty("IdTipo").GetInt32()).Distinct().Count());
+		foreach (var t in tipos)
+		{
+			var mensajes = t.GetProperty("Mensajes").EnumerateArray().Select(m => m.GetProperty("IdMensaje").GetInt32()).ToList();
+			Assert.Equal(mensajes.Count, mensajes.Distinct().Count());
+			if (t.GetProperty("IdTipo").GetInt32() is 102 or 103)
+				Assert.Single(mensajes);
+		}
+		Assert.Contains(tipos, t => t.GetProperty("IdTipo").GetInt32() == 102);
 	}
 
 	[Fact]
@@ -109,6 +121,7 @@ public class FichasTests : IClassFixture<AppConBase>
 		var ficha = await app.Pagina.EvaluateAsync("() => window.ultimaRespuesta.datos") ?? default;
 		Assert.Equal(901, ficha.GetProperty("Id").GetInt64());
 		Assert.Equal("FM", ficha.GetProperty("CodTipoRegistro").GetString());
+		Assert.Equal("PO", (await app.Consulta("GetFichaFM", "902&5")).GetProperty("CodTipoRegistro").GetString());
 	}
 
 	[Theory]
