@@ -124,6 +124,15 @@ public class FichasTests : IClassFixture<AppConBase>
 		Assert.Equal("PO", (await app.Consulta("GetFichaFM", "902&5")).GetProperty("CodTipoRegistro").GetString());
 	}
 
+	[Fact]
+	public async Task Interacciones_EntreLosElegidos_CadaUnaUnaVez()
+	{
+		var lista = (await app.Consulta("GetInteracciones", "1,2,3,7,8")).EnumerateArray().ToList();
+		Assert.Equal(new[] { 1, 2, 3, 4 }, lista.Select(i => i.GetProperty("IdSemaforo").GetInt32()).Distinct().OrderBy(n => n));
+		var pares = lista.Select(i => string.Join("-", new[] { i.GetProperty("IdPA1").GetInt32(), i.GetProperty("IdPA2").GetInt32() }.OrderBy(n => n))).ToList();
+		Assert.Equal(pares.Count, pares.Distinct().Count());
+	}
+
 	[Theory]
 	[InlineData("GetLaboratorios")]
 	[InlineData("GetAgrupacionesNacional")]

@@ -1,6 +1,6 @@
 -- TablasAuxDB.db: sample data for the server stand-in
 CREATE TABLE EstadosAuto (IdEstado INTEGER PRIMARY KEY, Descripcion TEXT);
-INSERT INTO EstadosAuto VALUES (1,'Autorizado'),(2,'Suspendido'),(3,'Revocado'),(4,'Anulado');
+INSERT INTO EstadosAuto VALUES (0,'Comercializado'),(1,'Autorizado'),(2,'Suspendido'),(3,'Revocado'),(4,'Anulado');
 CREATE TABLE EstadosNom (CodEstado TEXT PRIMARY KEY, Descripcion TEXT);
 INSERT INTO EstadosNom VALUES ('A','Alta en el Nomenclátor'),('B','Baja en el Nomenclátor'),('S','Suspendido temporalmente en el Nomenclátor');
 CREATE TABLE ConjuntosRef (Codigo TEXT PRIMARY KEY, Nombre TEXT);
