@@ -2,7 +2,8 @@
 // 127.0.0.1. Signs users in from --user name:password (repeatable; default demo:demo), registers
 // the device that signs in, checks it, tells the newest database and serves it as a zip built at
 // start from sql/*.sql, and keeps the problem reports the app posts.
-// Options: --port N (5080), --timestamp N (1), --fecha TEXT, --sql DIR, --log FILE.
+// Options: --port N (5080), --timestamp N (1), --fecha TEXT, --sql DIR, --log FILE, --devices FILE
+// (the registered devices, kept between runs).
 using System.Collections.Concurrent;
 using System.Text.Json;
 using BotPlusServer;
@@ -12,6 +13,7 @@ long timestamp = 1;
 string fecha = DateTime.Today.ToString("dd/MM/yyyy");
 string sqlDir = Path.Combine(AppContext.BaseDirectory, "sql");
 string log = Path.Combine(Path.GetTempPath(), "botplus-server-problemas.log");
+string registro = Path.Combine(Path.GetTempPath(), "botplus-server-dispositivos.json");
 var usuarios = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 for (int i = 0; i < args.Length; i++)
 {
@@ -22,6 +24,7 @@ for (int i = 0; i < args.Length; i++)
 		case "--fecha": fecha = args[++i]; break;
 		case "--sql": sqlDir = Path.GetFullPath(args[++i]); break;
 		case "--log": log = Path.GetFullPath(args[++i]); break;
+		case "--devices": registro = Path.GetFullPath(args[++i]); break;
 		case "--user":
 			var partes = args[++i].Split(':', 2);
 			usuarios[partes[0]] = partes[1];
@@ -36,8 +39,9 @@ string zip = Path.Combine(Path.GetTempPath(), $"botplus-db-{puerto}.zip");
 BaseDatos.ConstruyeZip(sqlDir, zip);
 long tamZip = new FileInfo(zip).Length;
 
-// user -> (device, token) of its last sign-in.
-var dispositivos = new ConcurrentDictionary<string, (string Dispositivo, string Token)>(StringComparer.OrdinalIgnoreCase);
+// user -> [device, token] of its last sign-in.
+var dispositivos = new ConcurrentDictionary<string, string[]>(File.Exists(registro)
+	? JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(registro)) : new(), StringComparer.OrdinalIgnoreCase);
 string Dispositivo(IFormCollection f) => $"{f["Plataforma"]}|{f["Fabricante"]}|{f["Modelo"]}|{f["Nombre"]}";
 
 // The app reads the answers with System.Text.Json, case-sensitive: names stay as written.
@@ -56,7 +60,9 @@ app.MapPost(api + "BotPlusAppAuthenticate", async (HttpRequest req) =>
 	if (user == null || !usuarios.TryGetValue(user, out var pass) || pass != f["Password"])
 		return Results.Json(new { botPlusUser = (object)null, Token = (string)null, Status = 1, Mensaje = "Usuario o contraseña incorrectos" }, json);
 	string token = Guid.NewGuid().ToString("N");
-	dispositivos[user] = (Dispositivo(f), token);
+	dispositivos[user] = new[] { Dispositivo(f), token };
+	lock (dispositivos)
+		File.WriteAllText(registro, JsonSerializer.Serialize(dispositivos));
 	Console.WriteLine($"LOGIN: {user} from {Dispositivo(f)}");
 	return Results.Json(new
 	{
@@ -69,7 +75,7 @@ app.MapPost(api + "BotPlusAppCheckDevice", async (HttpRequest req) =>
 {
 	var f = await req.ReadFormAsync();
 	string user = f["Username"];
-	bool registrado = user != null && dispositivos.TryGetValue(user, out var d) && d.Token == f["Token"] && d.Dispositivo == Dispositivo(f);
+	bool registrado = user != null && dispositivos.TryGetValue(user, out var d) && d[1] == f["Token"] && d[0] == Dispositivo(f);
 	Console.WriteLine($"CHECKDEVICE: {user} {(registrado ? "ok" : "not registered")}");
 	return Results.Json(registrado
 		? new { Estado = 0, Mensaje = "", Info = "" }

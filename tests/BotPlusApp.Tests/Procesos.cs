@@ -91,7 +91,8 @@ public sealed class Servidor : Proceso
 {
 	public string Url { get; }
 
-	Servidor(int puerto, string argumentos) : base("Server", "BotPlusServer.dll", $"--port {puerto} {argumentos}")
+	Servidor(int puerto, string argumentos)
+		: base("Server", "BotPlusServer.dll", $"--port {puerto} --devices \"{Path.Combine(Path.GetTempPath(), $"botplus-test-{puerto}.json")}\" {argumentos}")
 	{
 		Url = $"http://127.0.0.1:{puerto}/api/botplusapi/login/";
 	}
