@@ -46,6 +46,8 @@ public class ConsultasTests : IClassFixture<AppConBase>
 		Assert.Contains(Nombres(res), n => n.StartsWith("IBUPROFENO CINFA 600 mg"));
 		Assert.Contains("PAH", Tipos(res));
 		Assert.Contains("ASOH", Tipos(res));
+		var pa = res.GetProperty("Resultados").EnumerateArray().First(r => r.GetProperty("CodTipoRegistro").GetString() == "PAH" && r.GetProperty("Id").GetInt64() == 1);
+		Assert.Equal(new[] { 1 }, pa.GetProperty("ListaIntolerancias").EnumerateArray().Select(i => i.GetInt32()));
 		Assert.Contains("Dolor", Nombres(await Busca("dolor")));
 
 		Assert.Equal(new[] { 101L }, (await Busca("654321")).GetProperty("Resultados").EnumerateArray().Select(r => r.GetProperty("Id").GetInt64()));

@@ -59,6 +59,7 @@ public class FichasTests : IClassFixture<AppConBase>
 		Assert.Equal(14, secciones.Count);
 		foreach (var s in secciones)
 			Lleno(s.Value, s.Key);
+		Assert.NotEmpty(secciones["GetPExtrema"].GetProperty("Advertencias").EnumerateArray());
 		var grupos = secciones["GetGrupos"];
 		Assert.Equal("M01AE01", grupos.GetProperty("GATCNivel5").GetProperty("Codigo").GetString());
 		Assert.NotEqual(JsonValueKind.Null, grupos.GetProperty("GATCNivel1").ValueKind);
@@ -169,5 +170,8 @@ public class FichasTests : IClassFixture<AppConBase>
 		var ids = conj.GetProperty("Resultados").EnumerateArray().Select(r => r.GetProperty("Id").GetInt64()).ToList();
 		Assert.Contains(101L, ids);
 		Assert.DoesNotContain(102L, ids);
+		// By active ingredient (2, paracetamol), not by laboratory 2.
+		conj = await app.Consulta("GetMedicamentosAC", "&&2&0&0&0");
+		Assert.Equal(new[] { 103L }, conj.GetProperty("Resultados").EnumerateArray().Select(r => r.GetProperty("Id").GetInt64()));
 	}
 }
