@@ -22,6 +22,13 @@ public class FichasTests : IClassFixture<AppConBase>
 		return await app.Pagina.EvaluateAsync("() => window.ultimaRespuesta.datos") ?? default;
 	}
 
+	async Task Madrid()
+	{
+		await app.Pagina.FillAsync("#idProv", "28");
+		await app.Pagina.ClickAsync("#guardaProv");
+		await app.Pagina.WaitForFunctionAsync("() => window.user.botPlusUser.idProvincia === 28");
+	}
+
 	/// <summary>Clicks each section button of the card shown and returns the answers by section.</summary>
 	async Task<Dictionary<string, JsonElement>> Secciones()
 	{
@@ -45,13 +52,21 @@ public class FichasTests : IClassFixture<AppConBase>
 	[Fact]
 	public async Task FichaMedicamento_ConPreciosAgrupacionesYSecciones()
 	{
+		await Madrid();
 		var ficha = await AbreDesdeBusqueda("ibuprofeno cinfa", "IBUPROFENO CINFA", "GetFicha");
 		Assert.Equal(101, ficha.GetProperty("Id").GetInt64());
 		Assert.Equal("CINFA, S.A.", ficha.GetProperty("Laboratorio").GetProperty("Nombre").GetString());
 		Assert.Equal("AH1001", ficha.GetProperty("AgrupacionNacional").GetProperty("Codigo").GetString());
 		Assert.NotEqual(JsonValueKind.Null, ficha.GetProperty("FormaFarma").ValueKind);
 		Assert.NotEqual(JsonValueKind.Null, ficha.GetProperty("EstadoAuto").ValueKind);
-		Assert.NotEmpty(ficha.GetProperty("DatosF").EnumerateArray());
+		// The national and regional pharmacy data are merged into DatosF.
+		var datosF = ficha.GetProperty("DatosF").EnumerateArray().Select(d => d.GetProperty("CodigoDato").GetString()).ToList();
+		foreach (var lista in new[] { "DatosNac", "DatosAuto" })
+		{
+			Assert.NotEmpty(ficha.GetProperty(lista).EnumerateArray());
+			foreach (var d in ficha.GetProperty(lista).EnumerateArray())
+				Assert.Contains(d.GetProperty("CodigoDato").GetString(), datosF);
+		}
 		Assert.NotNull(ficha.GetProperty("UrlFichaTecnica").GetString());
 		Assert.NotNull(ficha.GetProperty("UrlProspecto").GetString());
 		Assert.NotNull(ficha.GetProperty("UrlImagenFormaF").GetString());
@@ -67,6 +82,14 @@ public class FichasTests : IClassFixture<AppConBase>
 		var ident = secciones["GetIdentificacion"];
 		foreach (var fila in ident.GetProperty("Identificaciones").EnumerateArray())
 			Assert.Equal(ident.GetProperty("Titulos").GetArrayLength(), fila.GetProperty("Valores").GetArrayLength());
+	}
+
+	[Fact]
+	public async Task GruposATC_UnBucleDePadresSeCortaTrasCincoPasos()
+	{
+		var grupos = await app.Consulta("GetGrupos", "ZCICLO&");
+		Assert.Equal("ZCICLO", grupos.GetProperty("GATCNivel5").GetProperty("Codigo").GetString());
+		Assert.Equal(JsonValueKind.Null, grupos.GetProperty("GATCNivel4").ValueKind);
 	}
 
 	[Fact]
@@ -114,6 +137,7 @@ public class FichasTests : IClassFixture<AppConBase>
 	[Fact]
 	public async Task FichaFormulaMagistral()
 	{
+		await Madrid();
 		var conj = await app.Consulta("FormulasMag");
 		Assert.Contains(conj.GetProperty("Resultados").EnumerateArray(), r => r.GetProperty("Id").GetInt64() == 901);
 		await app.Pagina.EvaluateAsync("() => { window.ultimaRespuesta = null; }");
@@ -148,9 +172,7 @@ public class FichasTests : IClassFixture<AppConBase>
 	[InlineData("AlertasYNotas")]
 	public async Task Catalogos_YAlertasYNotas(string fn)
 	{
-		await app.Pagina.FillAsync("#idProv", "28");
-		await app.Pagina.ClickAsync("#guardaProv");
-		await app.Pagina.WaitForFunctionAsync("() => window.user.botPlusUser.idProvincia === 28");
+		await Madrid();
 		Lleno(await app.Consulta(fn), fn);
 	}
 
