@@ -56,18 +56,25 @@ public class Proceso : IDisposable
 	public string Espera(string texto, int segundos = 30)
 	{
 		var fin = DateTime.UtcNow.AddSeconds(segundos);
-		lock (lineas)
+		bool terminado = false;
+		while (true)
 		{
-			while (true)
+			lock (lineas)
 			{
 				for (; leidas < lineas.Count; leidas++)
 					if (lineas[leidas].Contains(texto))
 						return lineas[leidas++];
-				var queda = fin - DateTime.UtcNow;
-				if (queda <= TimeSpan.Zero || proceso.HasExited && leidas >= lineas.Count)
+				if (terminado || DateTime.UtcNow >= fin)
 					throw new TimeoutException($"'{texto}' not seen. Output:\n{string.Join("\n", lineas)}");
-				Monitor.Wait(lineas, queda < TimeSpan.FromMilliseconds(200) ? queda : TimeSpan.FromMilliseconds(200));
+				if (!proceso.HasExited)
+				{
+					Monitor.Wait(lineas, TimeSpan.FromMilliseconds(200));
+					continue;
+				}
 			}
+			// The program has ended: its last lines may still be on their way.
+			proceso.WaitForExit();
+			terminado = true;
 		}
 	}
 
@@ -122,7 +129,7 @@ public sealed class App : Proceso
 
 	/// <summary>Starts the app with these stored preferences and, if given, the database zip installed.</summary>
 	public static async Task<App> Inicia(Dictionary<string, string> preferencias = null, string urlServicio = null,
-		string argumentos = "", string datos = null, bool esperaPagina = true)
+		string argumentos = "", string datos = null)
 	{
 		datos ??= Directory.CreateTempSubdirectory("botplus-test-").FullName;
 		if (preferencias != null)
@@ -133,8 +140,11 @@ public sealed class App : Proceso
 		app.playwright = await Microsoft.Playwright.Playwright.CreateAsync();
 		app.navegador = await app.playwright.Chromium.ConnectOverCDPAsync($"http://127.0.0.1:{puerto}");
 		app.Pagina = app.navegador.Contexts[0].Pages[0];
-		if (esperaPagina)
-			await app.Pagina.WaitForFunctionAsync("() => location.pathname === '/build/index.html' && window.user !== undefined");
+		// The page asks for the user state once loaded; its answer is the last one of the start.
+		for (int i = 0; i < 300 && !app.Salida.Contains("botplusapp/checkUser"); i++)
+			await Task.Delay(100);
+		await app.Pagina.WaitForFunctionAsync("() => location.pathname === '/build/index.html' && window.user !== undefined");
+		await Task.Delay(300);
 		return app;
 	}
 
