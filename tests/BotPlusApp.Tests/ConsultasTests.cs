@@ -17,48 +17,33 @@ public class ConsultasTests : IClassFixture<AppConBase>
 	readonly App app;
 	public ConsultasTests(AppConBase fixture) => app = fixture.App;
 
-	async Task Provincia(int id)
-	{
-		await app.Pagina.FillAsync("#idProv", id.ToString());
-		await app.Pagina.ClickAsync("#guardaProv");
-		await app.Pagina.WaitForFunctionAsync($"() => window.user.botPlusUser.idProvincia === {id}");
-	}
-
 	static List<string> Nombres(JsonElement conj) =>
 		conj.GetProperty("Resultados").EnumerateArray().Select(r => r.GetProperty("NombreCompleto").GetString()).ToList();
 
 	static List<string> Tipos(JsonElement conj) =>
 		conj.GetProperty("Resultados").EnumerateArray().Select(r => r.GetProperty("CodTipoRegistro").GetString()).ToList();
 
-	async Task<JsonElement> Busca(string texto)
-	{
-		await app.Pagina.EvaluateAsync("() => { window.ultimaRespuesta = null; }");
-		await app.Pagina.FillAsync("#texto", texto);
-		await app.Pagina.ClickAsync("#buscar");
-		await app.Pagina.WaitForFunctionAsync("() => window.ultimaRespuesta && window.ultimaRespuesta.fn === 'MedsByName'");
-		return await app.Pagina.EvaluateAsync("() => window.ultimaRespuesta.datos") ?? default;
-	}
 
 	[Fact]
 	public async Task Busqueda_PorNombreCodigoYRegistro()
 	{
-		var res = await Busca("ibuprofeno");
+		var res = await app.Busca("ibuprofeno");
 		Assert.Contains(Nombres(res), n => n.StartsWith("IBUPROFENO CINFA 600 mg"));
 		Assert.Contains("PAH", Tipos(res));
 		Assert.Contains("ASOH", Tipos(res));
 		var pa = res.GetProperty("Resultados").EnumerateArray().First(r => r.GetProperty("CodTipoRegistro").GetString() == "PAH" && r.GetProperty("Id").GetInt64() == 1);
 		Assert.Equal(new[] { 1 }, pa.GetProperty("ListaIntolerancias").EnumerateArray().Select(i => i.GetInt32()));
-		Assert.Contains("Dolor", Nombres(await Busca("dolor")));
+		Assert.Contains("Dolor", Nombres(await app.Busca("dolor")));
 
-		Assert.Equal(new[] { 101L }, (await Busca("654321")).GetProperty("Resultados").EnumerateArray().Select(r => r.GetProperty("Id").GetInt64()));
-		Assert.Contains(Nombres(await Busca("6543210")), n => n.StartsWith("IBUPROFENO CINFA"));
-		Assert.Contains(Nombres(await Busca("63451")), n => n.StartsWith("IBUPROFENO CINFA"));
+		Assert.Equal(new[] { 101L }, (await app.Busca("654321")).GetProperty("Resultados").EnumerateArray().Select(r => r.GetProperty("Id").GetInt64()));
+		Assert.Contains(Nombres(await app.Busca("6543210")), n => n.StartsWith("IBUPROFENO CINFA"));
+		Assert.Contains(Nombres(await app.Busca("63451")), n => n.StartsWith("IBUPROFENO CINFA"));
 
 		// Option 1 finds a word inside another; option 2 only at its start.
-		Assert.Contains("Úlcera péptica", Nombres(await Busca("cera")));
+		Assert.Contains("Úlcera péptica", Nombres(await app.Busca("cera")));
 		await app.Pagina.SelectOptionAsync("#opcionBusqueda", "2");
 		await app.Pagina.WaitForFunctionAsync("() => window.user.OpcionBusqueda === 2");
-		Assert.DoesNotContain("Úlcera péptica", Nombres(await Busca("cera")));
+		Assert.DoesNotContain("Úlcera péptica", Nombres(await app.Busca("cera")));
 		await app.Pagina.SelectOptionAsync("#opcionBusqueda", "1");
 		await app.Pagina.WaitForFunctionAsync("() => window.user.OpcionBusqueda === 1");
 	}
@@ -81,7 +66,7 @@ public class ConsultasTests : IClassFixture<AppConBase>
 	[InlineData("Enfermedades", "")]
 	public async Task ListasPorCriterio_DanUnConjuntoConTitulo(string fn, string args)
 	{
-		await Provincia(28);
+		await app.Provincia(28);
 		var conj = await app.Consulta(fn, args);
 		Assert.False(string.IsNullOrWhiteSpace(conj.GetProperty("Titulo").GetString()));
 		Assert.NotEmpty(conj.GetProperty("Resultados").EnumerateArray());
@@ -91,20 +76,20 @@ public class ConsultasTests : IClassFixture<AppConBase>
 	public async Task AgrupacionAutonomica_ReglasDePrecioDeCadaRegion()
 	{
 		// Cantabria: its lowest price moves to PVPMenor and the lowest comes from level 106.
-		await Provincia(39);
+		await app.Provincia(39);
 		var conj = await app.Consulta("MedsAgrupacionAuto", "AH1001");
 		Assert.Equal("Agrupación homogénea Cantabria IBUPROFENO 600 MG 40 COMPRIMIDOS", conj.GetProperty("Titulo").GetString());
 		Assert.Equal(2.19, conj.GetProperty("AuxDbl").GetDouble(), 2);
 		Assert.Equal(2.35, conj.GetProperty("AuxDbl2").GetDouble(), 2);
 
 		// Canarias: the lowest comes from level 105, PVPMenor stays its own.
-		await Provincia(35);
+		await app.Provincia(35);
 		conj = await app.Consulta("MedsAgrupacionAuto", "AH1001");
 		Assert.Equal(2.40, conj.GetProperty("AuxDbl").GetDouble(), 2);
 		Assert.Equal(2.30, conj.GetProperty("AuxDbl2").GetDouble(), 2);
 
 		// Comunidad Valenciana: level 110 gives PVPMenor only to the three named substances.
-		await Provincia(46);
+		await app.Provincia(46);
 		conj = await app.Consulta("MedsAgrupacionAuto", "AH1005");
 		Assert.Equal(24.50, conj.GetProperty("AuxDbl").GetDouble(), 2);
 		conj = await app.Consulta("MedsAgrupacionAuto", "AH1001");
@@ -116,7 +101,7 @@ public class ConsultasTests : IClassFixture<AppConBase>
 	{
 		async Task<double> Precio101(int provincia)
 		{
-			await Provincia(provincia);
+			await app.Provincia(provincia);
 			var conj = await app.Consulta("MedsAgrupacionNac", "AH1001");
 			return conj.GetProperty("Resultados").EnumerateArray().First(r => r.GetProperty("Id").GetInt64() == 101).GetProperty("AuxDbl").GetDouble();
 		}

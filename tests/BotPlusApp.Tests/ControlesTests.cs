@@ -5,12 +5,7 @@ namespace BotPlusApp.Tests;
 [Collection("app")]
 public class ControlesTests
 {
-	static async Task Recibe(App app, string boton)
-	{
-		await app.Pagina.EvaluateAsync("() => { window.user = undefined; }");
-		await app.Pagina.ClickAsync(boton);
-		await app.Pagina.WaitForFunctionAsync("() => window.user !== undefined");
-	}
+	static Task Recibe(App app, string boton) => app.EstadoUsuario(() => app.Pagina.ClickAsync(boton));
 
 	[Fact]
 	public async Task Ajustes_GuardanProvinciaYOpcion_YUnNoNumeroNoCambiaNada()
@@ -26,9 +21,7 @@ public class ControlesTests
 		await Recibe(app, "#guardaProv");
 		Assert.Equal(6, await app.Pagina.EvaluateAsync<int>("() => window.user.botPlusUser.idProvincia"));
 
-		await app.Pagina.EvaluateAsync("() => { window.user = undefined; }");
-		await app.Pagina.SelectOptionAsync("#opcionBusqueda", "2");
-		await app.Pagina.WaitForFunctionAsync("() => window.user !== undefined");
+		await app.EstadoUsuario(() => app.Pagina.SelectOptionAsync("#opcionBusqueda", "2"));
 		Assert.Equal(2, await app.Pagina.EvaluateAsync<int>("() => window.user.OpcionBusqueda"));
 		Assert.Contains("\"OpcionBusqueda\":\"2\"", File.ReadAllText(Path.Combine(app.Datos, "preferences.json")));
 

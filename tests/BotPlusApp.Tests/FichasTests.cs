@@ -12,21 +12,9 @@ public class FichasTests : IClassFixture<AppConBase>
 	/// <summary>Searches, clicks the result whose name starts with nombre, and returns the card shown.</summary>
 	async Task<JsonElement> AbreDesdeBusqueda(string texto, string nombre, string fn)
 	{
-		await app.Pagina.FillAsync("#texto", texto);
-		await app.Pagina.EvaluateAsync("() => { window.ultimaRespuesta = null; }");
-		await app.Pagina.ClickAsync("#buscar");
-		await app.Pagina.WaitForFunctionAsync("() => window.ultimaRespuesta && window.ultimaRespuesta.fn === 'MedsByName'");
-		await app.Pagina.EvaluateAsync("() => { window.ultimaRespuesta = null; }");
-		await app.Pagina.Locator("#resultados li", new() { HasTextRegex = new System.Text.RegularExpressions.Regex("^" + System.Text.RegularExpressions.Regex.Escape(nombre)) }).First.ClickAsync();
-		await app.Pagina.WaitForFunctionAsync($"() => window.ultimaRespuesta && window.ultimaRespuesta.fn === '{fn}'");
-		return await app.Pagina.EvaluateAsync("() => window.ultimaRespuesta.datos") ?? default;
-	}
-
-	async Task Madrid()
-	{
-		await app.Pagina.FillAsync("#idProv", "28");
-		await app.Pagina.ClickAsync("#guardaProv");
-		await app.Pagina.WaitForFunctionAsync("() => window.user.botPlusUser.idProvincia === 28");
+		await app.Busca(texto);
+		return await app.Respuesta(fn, () => app.Pagina.Locator("#resultados li",
+			new() { HasTextRegex = new System.Text.RegularExpressions.Regex("^" + System.Text.RegularExpressions.Regex.Escape(nombre)) }).First.ClickAsync());
 	}
 
 	/// <summary>Clicks each section button of the card shown and returns the answers by section.</summary>
@@ -35,10 +23,7 @@ public class FichasTests : IClassFixture<AppConBase>
 		var res = new Dictionary<string, JsonElement>();
 		foreach (var nombre in await app.Pagina.Locator("#secciones button").AllTextContentsAsync())
 		{
-			await app.Pagina.EvaluateAsync("() => { window.ultimaRespuesta = null; }");
-			await app.Pagina.Locator("#secciones button", new() { HasTextString = nombre }).First.ClickAsync();
-			await app.Pagina.WaitForFunctionAsync($"() => window.ultimaRespuesta && window.ultimaRespuesta.fn === '{nombre}'");
-			res[nombre] = await app.Pagina.EvaluateAsync("() => window.ultimaRespuesta.datos") ?? default;
+			res[nombre] = await app.Respuesta(nombre, () => app.Pagina.Locator("#secciones button", new() { HasTextString = nombre }).First.ClickAsync());
 		}
 		return res;
 	}
@@ -52,7 +37,7 @@ public class FichasTests : IClassFixture<AppConBase>
 	[Fact]
 	public async Task FichaMedicamento_ConPreciosAgrupacionesYSecciones()
 	{
-		await Madrid();
+		await app.Provincia(28);
 		var ficha = await AbreDesdeBusqueda("ibuprofeno cinfa", "IBUPROFENO CINFA", "GetFicha");
 		Assert.Equal(101, ficha.GetProperty("Id").GetInt64());
 		Assert.Equal("CINFA, S.A.", ficha.GetProperty("Laboratorio").GetProperty("Nombre").GetString());
@@ -137,13 +122,10 @@ public class FichasTests : IClassFixture<AppConBase>
 	[Fact]
 	public async Task FichaFormulaMagistral()
 	{
-		await Madrid();
+		await app.Provincia(28);
 		var conj = await app.Consulta("FormulasMag");
 		Assert.Contains(conj.GetProperty("Resultados").EnumerateArray(), r => r.GetProperty("Id").GetInt64() == 901);
-		await app.Pagina.EvaluateAsync("() => { window.ultimaRespuesta = null; }");
-		await app.Pagina.Locator("#resultados li", new() { HasTextString = "IBUPROFENO 5% GEL" }).First.ClickAsync();
-		await app.Pagina.WaitForFunctionAsync("() => window.ultimaRespuesta && window.ultimaRespuesta.fn === 'GetFichaFM'");
-		var ficha = await app.Pagina.EvaluateAsync("() => window.ultimaRespuesta.datos") ?? default;
+		var ficha = await app.Respuesta("GetFichaFM", () => app.Pagina.Locator("#resultados li", new() { HasTextString = "IBUPROFENO 5% GEL" }).First.ClickAsync());
 		Assert.Equal(901, ficha.GetProperty("Id").GetInt64());
 		Assert.Equal("FM", ficha.GetProperty("CodTipoRegistro").GetString());
 		Assert.Equal("PO", (await app.Consulta("GetFichaFM", "902&5")).GetProperty("CodTipoRegistro").GetString());
@@ -172,7 +154,7 @@ public class FichasTests : IClassFixture<AppConBase>
 	[InlineData("AlertasYNotas")]
 	public async Task Catalogos_YAlertasYNotas(string fn)
 	{
-		await Madrid();
+		await app.Provincia(28);
 		Lleno(await app.Consulta(fn), fn);
 	}
 

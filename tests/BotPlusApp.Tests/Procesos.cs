@@ -158,15 +158,44 @@ public sealed class App : Proceso
 		return datos;
 	}
 
-	/// <summary>Sends a query from the page as its controls do, and waits for its answer.</summary>
-	public async Task<JsonElement> Consulta(string fn, string args = "")
+	/// <summary>Does what a user does on the page and waits for the app's answer to query fn.</summary>
+	public async Task<JsonElement> Respuesta(string fn, Func<Task> accion)
 	{
 		await Pagina.EvaluateAsync("() => { window.ultimaRespuesta = null; }");
+		await accion();
+		await Pagina.WaitForFunctionAsync($"() => window.ultimaRespuesta && window.ultimaRespuesta.fn === '{fn}'");
+		return await Pagina.EvaluateAsync("() => window.ultimaRespuesta.datos") ?? default;
+	}
+
+	/// <summary>Does what a user does on the page and waits for the app to send the user state again.</summary>
+	public async Task EstadoUsuario(Func<Task> accion)
+	{
+		await Pagina.EvaluateAsync("() => { window.user = undefined; }");
+		await accion();
+		await Pagina.WaitForFunctionAsync("() => window.user !== undefined");
+	}
+
+	/// <summary>Sends a query from the page as its controls do, and waits for its answer.</summary>
+	public Task<JsonElement> Consulta(string fn, string args = "") => Respuesta(fn, async () =>
+	{
 		await Pagina.SelectOptionAsync("#fn", fn);
 		await Pagina.FillAsync("#args", args);
 		await Pagina.ClickAsync("#consultar");
-		await Pagina.WaitForFunctionAsync($"() => window.ultimaRespuesta && window.ultimaRespuesta.fn === '{fn}'");
-		return await Pagina.EvaluateAsync("() => window.ultimaRespuesta.datos") ?? default;
+	});
+
+	/// <summary>Searches by name or code from the page.</summary>
+	public Task<JsonElement> Busca(string texto) => Respuesta("MedsByName", async () =>
+	{
+		await Pagina.FillAsync("#texto", texto);
+		await Pagina.ClickAsync("#buscar");
+	});
+
+	/// <summary>Stores the province from the page's settings.</summary>
+	public async Task Provincia(int id)
+	{
+		await Pagina.FillAsync("#idProv", id.ToString());
+		await Pagina.ClickAsync("#guardaProv");
+		await Pagina.WaitForFunctionAsync($"() => window.user.botPlusUser.idProvincia === {id}");
 	}
 
 	public override void Dispose()

@@ -9,9 +9,7 @@ public class SesionTests
 	{
 		await app.Pagina.FillAsync("#login", usuario);
 		await app.Pagina.FillAsync("#pass", clave);
-		await app.Pagina.EvaluateAsync("() => { window.user = undefined; }");
-		await app.Pagina.ClickAsync("#entrar");
-		await app.Pagina.WaitForFunctionAsync("() => window.user !== undefined");
+		await app.EstadoUsuario(() => app.Pagina.ClickAsync("#entrar"));
 	}
 
 	[Fact]
@@ -50,9 +48,7 @@ public class SesionTests
 		using var app = await App.Inicia(new() { ["Username"] = "ana", ["Token"] = "t0k", ["DateDB"] = "x" });
 		app.Espera("ALERT:");
 		app.Envia("1");
-		await app.Pagina.EvaluateAsync("() => { window.user = undefined; }");
-		await app.Pagina.ClickAsync("#salir");
-		await app.Pagina.WaitForFunctionAsync("() => window.user !== undefined");
+		await app.EstadoUsuario(() => app.Pagina.ClickAsync("#salir"));
 		Assert.Equal("", await app.Pagina.EvaluateAsync<string>("() => window.user.botPlusUser.Username + window.user.Token"));
 		Assert.Equal("", await app.Pagina.TextContentAsync("#usuario"));
 	}
