@@ -12,7 +12,7 @@ static partial class DBClass
 	/// and returns the same target instance. A source value that is null is skipped. So is a value
 	/// whose text equals the text of GetDefault for its runtime type, so an int 0 or a false never
 	/// overwrites what the target already holds. When GetDefault returns null, any non-null value
-	/// is copied.
+	/// is copied. A property that T lacks is skipped.
 	/// </summary>
 	public static T CopyValues<T, S>(T target, S source)
 	{
@@ -36,12 +36,12 @@ static partial class DBClass
                     // same text also count as equal to the default.
                     if(defvalue.ToString()!=sourceValue.ToString())
 					{
-                        prop.SetValue(target, sourceValue, null);
+                        prop?.SetValue(target, sourceValue, null);
                     }
                 }
 				else
 				{
-                    prop.SetValue(target, sourceValue, null);
+                    prop?.SetValue(target, sourceValue, null);
                 }
             }
         }
@@ -170,16 +170,16 @@ static partial class DBClass
         // En la primera query, excluimos los pictogramas que pertenecen a agrupaciones
         //	ambulatorio, hospitalario, etiqueta
         //
-        string sql = "SELECT Pictogramas.IdPictograma,Pictogramas.Archivo,TextosPictogramas.Texto AS Texto\r\n" +
+        string sql = "SELECT DISTINCT Pictogramas.IdPictograma,Pictogramas.Archivo,TextosPictogramas.Texto AS Texto\r\n" +
                         "FROM PictogramasPA AS PictogramasMed\r\n" +
                         "INNER JOIN TextosPictogramas ON PictogramasMed.IdTexto = TextosPictogramas.IdTexto\r\n" +
                         "INNER JOIN Pictogramas ON TextosPictogramas.IdPictograma = Pictogramas.IdPictograma\r\n" +
                         "WHERE PictogramasMed.Id IN (" + string.Join(",", ids) + ") \r\n" +
                         "AND (Pictogramas.IdPictograma<2001 or Pictogramas.IdPictograma>2006)\r\n" +
-                        "";
+                        "ORDER BY Pictogramas.FMV, Pictogramas.OrdenTipo, Pictogramas.CodTipo, Pictogramas.IdPictograma, TextosPictogramas.Orden";
 
-        // This query has no ORDER BY, so the merge below only joins texts of one IdPictograma when
-        // their rows come back next to each other.
+        // The ORDER BY puts every text row of one IdPictograma next to the others, which the merge
+        // below depends on, and DISTINCT keeps a text shared by several ids once.
         var rst = db.Query<Pictograma>(sql).ToList();
 
         //
@@ -251,7 +251,7 @@ static partial class DBClass
 			db = GetDB(BD);
 		}
 
-		string sql = "SELECT DatosFarma.*, './Pictogramas/' + PictogramasDF.Archivo AS Archivo\r\n" +
+		string sql = "SELECT DatosFarma.*, './Pictogramas/' || PictogramasDF.Archivo AS Archivo\r\n" +
 						"FROM DatosAutonomicos DF\r\n" +
 						"INNER JOIN DatosFarma ON DatosFarma.CodigoDato = DF.CodigoDato\r\n" +
 						"LEFT JOIN PictogramasDF ON DF.CodigoDato = PictogramasDF.CodigoDato\r\n" +
@@ -269,7 +269,7 @@ static partial class DBClass
 			db = GetDB(BD);
 		}
 
-		string sql = "SELECT DatosFarma.*, './Pictogramas/' + PictogramasDF.Archivo AS Archivo\r\n" +
+		string sql = "SELECT DatosFarma.*, './Pictogramas/' || PictogramasDF.Archivo AS Archivo\r\n" +
 						"FROM DatosNacionales DF\r\n" +
 						"INNER JOIN DatosFarma ON DatosFarma.CodigoDato = DF.CodigoDato\r\n" +
 						"LEFT JOIN PictogramasDF ON DF.CodigoDato = PictogramasDF.CodigoDato\r\n" +
@@ -448,7 +448,7 @@ static partial class DBClass
             db = GetDB(BD);
         }
 
-        string sql = "Select Id, Titulo, Texto, './Pictogramas/' + Archivo As URL\r\n" +
+        string sql = "Select Id, Titulo, Texto, './Pictogramas/' || Archivo As URL\r\n" +
                         "from TextosEmergentes inner join TextosEmergentesMed on TextosEmergentes.IdTexto = TextosEmergentesMed.IdTexto\r\n" +
                         "where TextosEmergentesMed.Id = " + id;
 

@@ -564,9 +564,8 @@ namespace BotPlusApp.AccesoDB
                                     
                             }
                             // Colours from all records are combined into one cell with " / ". A
-                            // name is appended only when the text built so far differs from it.
-                            // For example, Rojo, Rojo, Azul gives "Rojo / Azul". The shade suffix
-                            // is added for every record that has one.
+                            // name, with its shade suffix, is appended only when it is not in the
+                            // cell yet. For example, Rojo, Azul, Rojo gives "Rojo / Azul".
                             if (colorVisible)
                             {
                                 string valor = "";
@@ -576,20 +575,20 @@ namespace BotPlusApp.AccesoDB
                                     RegistroIdentificacion Registro = registros.ToList()[i];
                                     if (Registro.NombreColor1 != null && Registro.NombreColor1 != "")
                                     {
-                                        if (valor != "" &&  valor != Registro.NombreColor1) valor = valor + " / ";
-                                        if (valor != Registro.NombreColor1) valor = valor + Registro.NombreColor1;
-                                        if (Registro.ClaroOscuro1 == "C") valor = valor + " claro";
-                                        if (Registro.ClaroOscuro1 == "O") valor = valor + " oscuro";
+                                        string color = Registro.NombreColor1;
+                                        if (Registro.ClaroOscuro1 == "C") color = color + " claro";
+                                        if (Registro.ClaroOscuro1 == "O") color = color + " oscuro";
+                                        if (!valor.Split(" / ").Contains(color)) valor = valor == "" ? color : valor + " / " + color;
                                     }
 
                                     if (colorDobleVisible)
                                     {
                                         if (Registro.NombreColor2 != null && Registro.NombreColor2 != "")
                                         {
-                                            if (valor2 != "" && valor2 != Registro.NombreColor2) valor2 = valor2 + " / ";
-                                            if (valor2 != Registro.NombreColor2) valor2 = valor2 + Registro.NombreColor2;
-                                            if (Registro.ClaroOscuro2 == "C") valor2 = valor2 + " claro";
-                                            if (Registro.ClaroOscuro2 == "O") valor2 = valor2 + " oscuro";
+                                            string color2 = Registro.NombreColor2;
+                                            if (Registro.ClaroOscuro2 == "C") color2 = color2 + " claro";
+                                            if (Registro.ClaroOscuro2 == "O") color2 = color2 + " oscuro";
+                                            if (!valor2.Split(" / ").Contains(color2)) valor2 = valor2 == "" ? color2 : valor2 + " / " + color2;
                                         }
                                     }
                                 }
@@ -725,9 +724,9 @@ namespace BotPlusApp.AccesoDB
                                 INNER JOIN ESPEMULTPS AS ESPEMULT ON MULTIMEDIA.CODMULT = ESPEMULT.CODMULT
                                 WHERE ESPEMULT.ESPEUNIC = " + id.ToString();
             sql = sql.Replace("@basehref", "'https://documentos.example'");
-            // Starts as null, so a failing query returns null, while a query with no matches
-            // returns an empty sequence. Callers must handle both cases.
-            IEnumerable<Documento>? documentos = null;
+            // Starts empty, so a failing query returns an empty sequence, as a query with no
+            // matches does.
+            IEnumerable<Documento>? documentos = new List<Documento>();
             try
             {
                 documentos = db.Query<Documento>(sql);

@@ -56,9 +56,8 @@ namespace BotPlusApp.AccesoDB
             // placeholder in the CASE above.
             qry = qry.Replace("@basehref", "'" + basehref + "'");
 
-            IEnumerable<Documento> docs = null;
-            // If the query throws, the exception is swallowed and null is returned instead of a
-            // list.
+            IEnumerable<Documento> docs = new List<Documento>();
+            // If the query throws, the exception is swallowed and an empty list is returned.
             try
             {
                 docs = db.Query<Documento>(qry, args);
@@ -212,23 +211,23 @@ namespace BotPlusApp.AccesoDB
                     ps.FechaFin = fechaFin;
                 }
 
-                // Double quotes become single quotes.
-                ps.Observaciones = ps.Observaciones.Replace("\"", "'");
+                // Double quotes become single quotes. Empty (null) observations stay null.
+                ps.Observaciones = ps.Observaciones?.Replace("\"", "'");
                 // Steps 192-194 first reduce every line break to a single "\r" and then to a
                 // single "\r\n". That is why the order matters: doubling before normalising would
                 // turn "\r\n" pairs into four breaks.
-                ps.Observaciones = ps.Observaciones.Replace("\r\n", "\r");
-                ps.Observaciones = ps.Observaciones.Replace("\n", "\r");
-                ps.Observaciones = ps.Observaciones.Replace("\r", "\r\n");
+                ps.Observaciones = ps.Observaciones?.Replace("\r\n", "\r");
+                ps.Observaciones = ps.Observaciones?.Replace("\n", "\r");
+                ps.Observaciones = ps.Observaciones?.Replace("\r", "\r\n");
                 // Every break is doubled so each line becomes its own paragraph. For example
                 // "a\nb" becomes "a\r\n\r\nb", and "a\n\nb" gives four breaks, which step 196
                 // brings back to two.
-                ps.Observaciones = ps.Observaciones.Replace("\r\n", "\r\n\r\n");
-                ps.Observaciones = ps.Observaciones.Replace("\r\n\r\n\r\n\r\n", "\r\n\r\n");
-                ps.Observaciones = ps.Observaciones.Replace("\r\n\r\n\r\n", "\r\n\r\n");
+                ps.Observaciones = ps.Observaciones?.Replace("\r\n", "\r\n\r\n");
+                ps.Observaciones = ps.Observaciones?.Replace("\r\n\r\n\r\n\r\n", "\r\n\r\n");
+                ps.Observaciones = ps.Observaciones?.Replace("\r\n\r\n\r\n", "\r\n\r\n");
                 // Each remaining "\r\n" becomes the marker "#@#@#@#", so one original break ends
                 // up as two markers in a row.
-                ps.Observaciones = ps.Observaciones.Replace("\r\n", "#@#@#@#");
+                ps.Observaciones = ps.Observaciones?.Replace("\r\n", "#@#@#@#");
             }
 
             return probs;

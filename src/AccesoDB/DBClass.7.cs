@@ -426,17 +426,16 @@ namespace BotPlusApp.AccesoDB
                 CopyValues(intArt, item);
                 lisInter.Add(intArt);
 
-                // The "<= 0" test means an id already at index 0 is added again. So the list may
-                // hold a duplicate of its first element, which the text lookup has to tolerate.
-                if (intArt.IdEfecto > 0 && ids.IndexOf(intArt.IdEfecto) <= 0)
+                // Each text id is added once.
+                if (intArt.IdEfecto > 0 && ids.IndexOf(intArt.IdEfecto) < 0)
                     ids.Add(intArt.IdEfecto);
-                if (intArt.IdImportancia > 0 && ids.IndexOf(intArt.IdImportancia) <= 0)
+                if (intArt.IdImportancia > 0 && ids.IndexOf(intArt.IdImportancia) < 0)
                     ids.Add(intArt.IdImportancia);
-                if (intArt.IdMecanismo > 0 && ids.IndexOf(intArt.IdMecanismo) <= 0)
+                if (intArt.IdMecanismo > 0 && ids.IndexOf(intArt.IdMecanismo) < 0)
                     ids.Add(intArt.IdMecanismo);
-                if (intArt.IdEvidencias > 0 && ids.IndexOf(intArt.IdEvidencias) <= 0)
+                if (intArt.IdEvidencias > 0 && ids.IndexOf(intArt.IdEvidencias) < 0)
                     ids.Add(intArt.IdEvidencias);
-                if (intArt.IdReferencias > 0 && ids.IndexOf(intArt.IdReferencias) <= 0)
+                if (intArt.IdReferencias > 0 && ids.IndexOf(intArt.IdReferencias) < 0)
                     ids.Add(intArt.IdReferencias);
             }
             // recuperamos los textos

@@ -68,8 +68,9 @@ namespace BotPlusApp.AccesoDB
             if (db == null) {
                 db = GetDB(dataBaseName);
             }
-            // One search word can match many dictionary words, and any of them counts.
-            var cods2 = GetCodsPal(pal, opb).ToList();
+            // One search word can match many dictionary words, and any of them counts. A failed
+            // dictionary lookup matches none.
+            var cods2 = GetCodsPal(pal, opb)?.ToList() ?? new List<int>();
             string query = "Select * FROM INDICEPALABRAS WHERE IDPALABRA IN ( " + string.Join(",", cods2.ToArray()) + ") ";
             if (cods == null) {
                 cods = new List<int>();
@@ -93,7 +94,7 @@ namespace BotPlusApp.AccesoDB
             if (db == null) {
                 db = GetDB(dataBaseName);
             }
-            var cods2 = GetCodsPal(pal, opb).ToList();
+            var cods2 = GetCodsPal(pal, opb)?.ToList() ?? new List<int>();
             string query = "Select * FROM INDICEPALABRASPA WHERE IDPALABRA IN ( " + string.Join(",", cods2.ToArray()) + ") ";
             if (cods == null) {
                 cods = new List<int>();
@@ -116,7 +117,7 @@ namespace BotPlusApp.AccesoDB
             if (db == null) {
                 db = GetDB(dataBaseName);
             }
-            var cods2 = GetCodsPal(pal, opb).ToList();
+            var cods2 = GetCodsPal(pal, opb)?.ToList() ?? new List<int>();
             string query = "Select * FROM INDICEPALABRASASO WHERE IDPALABRA IN ( " + string.Join(",", cods2.ToArray()) + ") ";
             if (cods == null) {
                 cods = new List<int>();
@@ -139,7 +140,7 @@ namespace BotPlusApp.AccesoDB
             if (db == null) {
                 db = GetDB(dataBaseName);
             }
-            var cods2 = GetCodsPal(pal, opb).ToList();
+            var cods2 = GetCodsPal(pal, opb)?.ToList() ?? new List<int>();
             string query = "Select * FROM INDICEPALABRASPATOLO WHERE IDPALABRA IN ( " + string.Join(",", cods2.ToArray()) + ") ";
             if (cods == null) {
                 cods = new List<int>();
@@ -243,7 +244,7 @@ namespace BotPlusApp.AccesoDB
                 for (int i = 0; i < txt2.Count && !sal; i++) {
                     // Earlier results are passed in so this word only keeps ids that also matched
                     // the words before it.
-                    cods = GetEspeunicsPal(txt2[i], cods, opb).ToList();
+                    cods = GetEspeunicsPal(txt2[i], cods, opb)?.ToList();
                     if(cods != null) {
                         if(cods.Count <= 0) {
                             sal = true;
@@ -338,7 +339,7 @@ namespace BotPlusApp.AccesoDB
             bool sal = false;
             if (txt2.Count > 0) {
                 for (int i = 0; i < txt2.Count && !sal; i++) {
-                    cods = GetEspeunicsPAPal(txt2[i], cods, opb).ToList();
+                    cods = GetEspeunicsPAPal(txt2[i], cods, opb)?.ToList();
                     if (cods != null) {
                         if (cods.Count <= 0) {
                             sal = true;
@@ -379,7 +380,7 @@ namespace BotPlusApp.AccesoDB
             bool sal = false;
             if (txt2.Count > 0) {
                 for (int i = 0; i < txt2.Count && !sal; i++) {
-                    cods = GetEspeunicsAsoPal(txt2[i], cods, opb).ToList();
+                    cods = GetEspeunicsAsoPal(txt2[i], cods, opb)?.ToList();
                     if (cods != null) {
                         if (cods.Count <= 0) {
                             sal = true;
@@ -453,7 +454,7 @@ namespace BotPlusApp.AccesoDB
             bool sal = false;
             if (txt2.Count > 0) {
                 for (int i = 0; i < txt2.Count && !sal; i++) {
-                    cods = GetEspeunicsPatoPal(txt2[i], cods, opb).ToList();
+                    cods = GetEspeunicsPatoPal(txt2[i], cods, opb)?.ToList();
                     if (cods != null) {
                         if (cods.Count <= 0) {
                             sal = true;

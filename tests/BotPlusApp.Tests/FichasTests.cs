@@ -52,6 +52,10 @@ public class FichasTests : IClassFixture<AppConBase>
 			foreach (var d in ficha.GetProperty(lista).EnumerateArray())
 				Assert.Contains(d.GetProperty("CodigoDato").GetString(), datosF);
 		}
+		// Pictogram paths are text, not numbers.
+		foreach (var d in ficha.GetProperty("DatosNac").EnumerateArray().Concat(ficha.GetProperty("DatosAuto").EnumerateArray()))
+			Assert.True(d.GetProperty("Archivo").ValueKind == JsonValueKind.Null || d.GetProperty("Archivo").GetString().StartsWith("./Pictogramas/"));
+		Assert.Contains(ficha.GetProperty("MensajesEmergentes").EnumerateArray(), m => m.GetProperty("URL").GetString() == "./Pictogramas/alerta.png");
 		Assert.NotNull(ficha.GetProperty("UrlFichaTecnica").GetString());
 		Assert.NotNull(ficha.GetProperty("UrlProspecto").GetString());
 		Assert.NotNull(ficha.GetProperty("UrlImagenFormaF").GetString());
@@ -67,6 +71,15 @@ public class FichasTests : IClassFixture<AppConBase>
 		var ident = secciones["GetIdentificacion"];
 		foreach (var fila in ident.GetProperty("Identificaciones").EnumerateArray())
 			Assert.Equal(ident.GetProperty("Titulos").GetArrayLength(), fila.GetProperty("Valores").GetArrayLength());
+	}
+
+	[Fact]
+	public async Task Secciones_SinVideosNiObservaciones()
+	{
+		// Dexibuprofeno has no videos: the answer is null.
+		Assert.Equal(JsonValueKind.Undefined, (await app.Consulta("GetVideosPA", "5")).ValueKind);
+		var problema = Assert.Single((await app.Consulta("GetPSuministro", "104")).GetProperty("Problemas").EnumerateArray());
+		Assert.Equal(JsonValueKind.Null, problema.GetProperty("Observaciones").ValueKind);
 	}
 
 	[Fact]
@@ -105,6 +118,10 @@ public class FichasTests : IClassFixture<AppConBase>
 				Assert.Single(mensajes);
 		}
 		Assert.Contains(tipos, t => t.GetProperty("IdTipo").GetInt32() == 102);
+		// A pictogram that both components have comes once, with its text once.
+		var pictos = ficha.GetProperty("Pictogramas").EnumerateArray().ToList();
+		Assert.Equal(pictos.Count, pictos.Select(p => p.GetProperty("IdPictograma").GetInt32()).Distinct().Count());
+		Assert.Equal("Consulte a su médico si está embarazada.", pictos.Single(p => p.GetProperty("IdPictograma").GetInt32() == 1020).GetProperty("Texto").GetString());
 	}
 
 	[Fact]

@@ -15,14 +15,14 @@ public class ReglasTests
 
 public class ReglasDeCopiaYArbolTests
 {
-	class Origen { public string Nombre { get; set; } public int IdLaboratorio { get; set; } public bool Financiado { get; set; } public float PVL { get; set; } }
+	class Origen { public string Nombre { get; set; } public int IdLaboratorio { get; set; } public bool Financiado { get; set; } public float PVL { get; set; } public string SoloEnOrigen { get; set; } }
 	class Destino { public string Nombre { get; set; } public int IdLaboratorio { get; set; } public bool Financiado { get; set; } public float PVL { get; set; } }
 
 	[Fact]
-	public void CopyValues_NoCopiaNulosNiValoresPorDefecto()
+	public void CopyValues_NoCopiaNulosNiValoresPorDefectoNiLoQueElDestinoNoTiene()
 	{
 		var destino = new Destino { Nombre = "antes", IdLaboratorio = 7, Financiado = true, PVL = 1.5f };
-		DBClass.CopyValues(destino, new Origen { Nombre = null, IdLaboratorio = 0, Financiado = false, PVL = 2.25f });
+		DBClass.CopyValues(destino, new Origen { Nombre = null, IdLaboratorio = 0, Financiado = false, PVL = 2.25f, SoloEnOrigen = "x" });
 		Assert.Equal("antes", destino.Nombre);
 		Assert.Equal(7, destino.IdLaboratorio);
 		Assert.True(destino.Financiado);
