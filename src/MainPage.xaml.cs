@@ -266,7 +266,7 @@ public partial class MainPage : ContentPage
             if (dbInfo != null)
             {
                 //Signal the need to update
-                if (dbInfo.Timestamp < newdbInfo.Timestamp)
+                if (newdbInfo != null && dbInfo.Timestamp < newdbInfo.Timestamp)
                 {
                     // A null reply from the device check, meaning a connection or parse failure,
                     // skips the update prompt with no message.
@@ -342,7 +342,7 @@ public partial class MainPage : ContentPage
     {
         // The same URL base is used for the database info, the device check and login. Only the
         // final path segment differs.
-        var client = new HttpClient();
+        using var client = new HttpClient();
         try
         {
             var url = URLAutenticacion + "BotPlusAppLastDatabase";
@@ -352,8 +352,8 @@ public partial class MainPage : ContentPage
             return dbInfo;
         } catch (Exception e)
         {
-            DatabaseInfo dbInfo = new DatabaseInfo();
-            return dbInfo;
+            // No answer from the service: null, so the stored database info is kept.
+            return null;
         }            
     }
 
@@ -379,7 +379,7 @@ public partial class MainPage : ContentPage
             };
 
         var content = new FormUrlEncodedContent(values);
-        var client = new HttpClient();
+        using var client = new HttpClient();
 
         try
         {
@@ -587,11 +587,11 @@ public partial class MainPage : ContentPage
                                 {
                                     if (nivel == 5 || nivel == 6 || nivel == 10) { 
                                         // For regions 5, 6 and 10 a second grouping is read at
-                                        // level 100 + nivel (for example 105). Its prices override
-                                        // or complete the regional ones before anything is sent to
-                                        // the page.
+                                        // level 100 + nivel (for example 105). When there is one,
+                                        // its prices override or complete the regional ones before
+                                        // anything is sent to the page.
                                         AgrupacionHomogenea agrupNac = DBClass.GetAgrupacionByCod(cod, 100+nivel);
-                                        if (nivel == 5 || nivel == 6)
+                                        if ((nivel == 5 || nivel == 6) && agrupNac != null)
                                         {
                                             // For region 6 the regional lowest price has to be
                                             // moved into PVPMenor first, because the next lines
@@ -605,7 +605,7 @@ public partial class MainPage : ContentPage
                                             agrup.PVPMasBajo = agrupNac.PVPMenor;
                                             agrup.LiteralPMasBajo = agrupNac.LiteralPMenor;
                                         };
-                                        if (nivel == 10)
+                                        if (nivel == 10 && agrupNac != null)
                                         {
                                             // In region 10 the lower price comes from the level
                                             // 100 + nivel grouping only when the grouping name
@@ -623,7 +623,7 @@ public partial class MainPage : ContentPage
                                     // the two must change together.
                                     List<ResultadoBusquedaBoPlusApp> res = DBClass.GetMedsByAgrupHomo(agrup.IdAgrup, nivel == 5 || nivel == 18 || nivel == 19).ToList();
                                     conj.Resultados = res;
-                                    conj.Titulo = "Agrupación homogénea " + CCAA[nivel - 1] + " " + agrup.Nombre;
+                                    conj.Titulo = "Agrupación homogénea " + (nivel > 0 ? CCAA[nivel - 1] + " " : "") + agrup.Nombre;
                                     conj.AuxDbl = agrup.PVPMenor;
                                     conj.AuxDbl2 = agrup.PVPMasBajo;
                                     conj.AuxStr = agrup.LiteralPMenor;
@@ -1059,6 +1059,8 @@ public partial class MainPage : ContentPage
                                         nivelGVM -= 1;
                                         if (grp.Padre != null)
                                             grp = DBClass.GetGrupoVM(grp.Padre, nivelGVM, DBGr);
+                                        else
+                                            grp = null;
                                     }
                                 }
                                 resjson = JsonConvert.SerializeObject(gr);
@@ -1630,7 +1632,7 @@ public partial class MainPage : ContentPage
             };
 
         var content = new FormUrlEncodedContent(values);
-        var client = new HttpClient();
+        using var client = new HttpClient();
 
         try
         {

@@ -94,6 +94,11 @@ public class ConsultasTests : IClassFixture<AppConBase>
 		Assert.Equal(24.50, conj.GetProperty("AuxDbl").GetDouble(), 2);
 		conj = await app.Consulta("MedsAgrupacionAuto", "AH1001");
 		Assert.Equal(2.44, conj.GetProperty("AuxDbl").GetDouble(), 2);
+
+		// No province: the groupings without region, and no region in the title.
+		await app.Provincia(0);
+		conj = await app.Consulta("MedsAgrupacionAuto", "AH1001");
+		Assert.Equal("Agrupación homogénea IBUPROFENO 600 MG 40 COMPRIMIDOS", conj.GetProperty("Titulo").GetString());
 	}
 
 	[Fact]
