@@ -55,9 +55,10 @@ public partial class DownloadPage : ContentPage
 					{
 						using (Stream streamToWriteTo = File.Open(fileToWriteTo, FileMode.Create))
 						{
-							// This copy is not awaited; the loop below tracks its progress by
-							// polling the file length once a second.
-							streamToReadFrom.CopyToAsync(streamToWriteTo);
+							// This copy runs on its own; the loop below tracks its progress by
+							// polling the file length once a second, until the copy ends.
+							using var cancelaCopia = new CancellationTokenSource();
+							Task copia = streamToReadFrom.CopyToAsync(streamToWriteTo, cancelaCopia.Token);
 
 							//bucle de lectura si el valor del objeto de descarga deja de descargar 
 							bool terminado = false;
@@ -67,16 +68,16 @@ public partial class DownloadPage : ContentPage
 								await Task.Delay(1000);
 								long byteswritten = new FileInfo(fileToWriteTo).Length;
 								// If the server sends no Content-Length, totalBytes is null and d
-								// is NaN. Example: 5,000,000 written of 10,000,000 gives 0.5,
+								// stays 0. Example: 5,000,000 written of 10,000,000 gives 0.5,
 								// shown as "50 %".
-								double d = (double)byteswritten / (double)totalBytes;
+								double d = totalBytes > 0 ? (double)byteswritten / (double)totalBytes : 0;
 								progressLabel.Text = Math.Truncate(d * 100).ToString() + " %";
 								await downloadProgressBar.ProgressTo(d, 500, Easing.Linear);
-								// The file counts as finished once its size stops changing and is
-								// above a tenth of a percent of the total. Example: a 10,000,000
-								// byte total needs more than 10,000 bytes.
-								if (byteswritten == lastbyteswritten && byteswritten > (totalBytes - totalBytes * 0.999))
+								// The file counts as finished once the copy has read the whole
+								// response. A copy that failed throws here.
+								if (copia.IsCompleted)
 								{
+									await copia;
 									terminado = true;
 								}
 								else
@@ -84,7 +85,7 @@ public partial class DownloadPage : ContentPage
 									terminado = false;
 								}
 								// Three polls in a row with no growth (about three seconds) end
-								// the loop as stalled, even when the file was already complete.
+								// the loop as stalled.
 								if (lastbyteswritten == byteswritten)
 								{
 									atascado++;
@@ -94,6 +95,13 @@ public partial class DownloadPage : ContentPage
 									atascado = 0;
 								}
 								lastbyteswritten = byteswritten;
+							}
+							// A stall or the logo ends the loop while the copy still runs: it is
+							// cancelled and waited for before its streams are closed.
+							if (!terminado)
+							{
+								cancelaCopia.Cancel();
+								try { await copia; } catch (Exception) { }
 							}
 						}
 					}
@@ -153,16 +161,17 @@ public partial class DownloadPage : ContentPage
                 }
 			}
 
-			// The unpack step navigates back by itself when it succeeds, and the GoToAsync below
-			// runs as well whenever detenido is false.
+			// The unpack step navigates back by itself when it succeeds. A failed download is
+			// told to the user before going back.
 			if (!error && !detenido)
 			{
                 DescomprimeZipToBBDDFolder(fileToWriteTo, true, "Descarga correcta", false);
 			}
 		}
 
-        if (!detenido)
+        if (error && !detenido)
 		{
+			await DisplayAlert("No se ha podido descargar la BBDD", "La base de datos no se ha instalado. Vuelva a intentarlo cuando disponga de conexión.", "Aceptar");
 			await Shell.Current.GoToAsync("..");
 		}
 
@@ -176,10 +185,9 @@ public partial class DownloadPage : ContentPage
 		}
 	}
     /// <summary>
-    /// This is fire-and-forget: the post is not awaited, so a failed send does not raise here. The
-    /// catch only covers errors thrown synchronously.
+    /// This is fire-and-forget: callers do not wait for the post, and a failed send is dropped.
     /// </summary>
-    private void EnviaProblema(Int32 estado, string donde, string mensaje, string detalle, string urlLog)
+    private async void EnviaProblema(Int32 estado, string donde, string mensaje, string detalle, string urlLog)
     {
 
         Uri uri = new Uri(urlLog); 
@@ -195,11 +203,11 @@ public partial class DownloadPage : ContentPage
         problema.Detalle = detalle;
 
         var jsonPeticion = JsonConvert.SerializeObject(problema);
-        HttpClient cliente = new HttpClient();
-        StringContent content = new StringContent(jsonPeticion, Encoding.UTF8, "application/json");
+        using HttpClient cliente = new HttpClient();
+        using StringContent content = new StringContent(jsonPeticion, Encoding.UTF8, "application/json");
         try
         {
-            cliente.PostAsync(uri, content);
+            await cliente.PostAsync(uri, content);
         }
         catch (Exception)
         {
@@ -262,7 +270,7 @@ public partial class DownloadPage : ContentPage
 
 	/// <summary>
 	/// This is async void, so callers cannot await it and its errors never reach them. A failure is
-	/// only logged, and the page stays where it is.
+	/// logged and told to the user, and the page stays where it is.
 	/// </summary>
 	private async void DescomprimeZipToBBDDFolder(string pathzip, bool borraZip, string mensajeSiCorrecto, bool muestraAlerta)
     {
@@ -305,6 +313,7 @@ public partial class DownloadPage : ContentPage
             {
                 EnviaProblema(-4, "Descomprimiendo", ex.Message, ex.ToString(), urlLog);
             }
+            await DisplayAlert("No se ha podido instalar la BBDD", ex.Message, "Aceptar");
         }
     }
 

@@ -37,6 +37,81 @@ public class DescargaTests
 		Assert.Contains("IBUPROFENO CINFA 600 mg", res.GetProperty("Resultados")[0].GetProperty("NombreCompleto").GetString());
 	}
 
+	/// <summary>
+	/// A service that tells of a database at urlZip (its own zip when null) and sends that zip in
+	/// two parts, with pausa seconds between them.
+	/// </summary>
+	sealed class ServicioLento : IDisposable
+	{
+		readonly System.Net.HttpListener oyente = new();
+		public string Url { get; }
+
+		public ServicioLento(int pausa, string urlZip = null)
+		{
+			string raiz = $"http://127.0.0.1:{Proceso.PuertoLibre()}/";
+			Url = raiz + "api/botplusapi/login/";
+			string zip = Path.Combine(Path.GetTempPath(), $"botplus-test-{Guid.NewGuid():N}.zip");
+			BotPlusServer.BaseDatos.ConstruyeZip(Path.Combine(Proceso.Raiz, "stubs", "Server", "sql"), zip);
+			byte[] datos = File.ReadAllBytes(zip);
+			File.Delete(zip);
+			oyente.Prefixes.Add(raiz);
+			oyente.Start();
+			Task.Run(async () =>
+			{
+				while (oyente.IsListening)
+				{
+					var c = await oyente.GetContextAsync();
+					_ = Task.Run(async () =>
+					{
+						if (c.Request.Url.AbsolutePath.EndsWith("BotPlusAppLastDatabase"))
+						{
+							byte[] json = JsonSerializer.SerializeToUtf8Bytes(new { URL = urlZip ?? raiz + "bbdd.zip", Timestamp = 3, Fecha = "04/12/2026", LogDescarga = false });
+							await c.Response.OutputStream.WriteAsync(json);
+						}
+						else
+						{
+							c.Response.ContentLength64 = datos.Length;
+							await c.Response.OutputStream.WriteAsync(datos.AsMemory(0, datos.Length / 3));
+							await c.Response.OutputStream.FlushAsync();
+							await Task.Delay(pausa * 1000);
+							await c.Response.OutputStream.WriteAsync(datos.AsMemory(datos.Length / 3));
+						}
+						c.Response.Close();
+					});
+				}
+			});
+		}
+
+		public void Dispose() => oyente.Close();
+	}
+
+	[Fact]
+	public async Task Descarga_UnaPausaDeLaRedNoLaDaPorTerminada()
+	{
+		using var servicio = new ServicioLento(4);
+		using var app = await App.Inicia(new() { ["Username"] = "ana", ["Token"] = "t" }, servicio.Url);
+		app.Espera("ALERT: ¿Descargar la BBDD");
+		app.Envia("1");
+		app.Espera("PAGE: DownloadPage");
+		app.Espera("NAVIGATED: MainPage");
+		Assert.DoesNotContain("Ha habido un problema", app.Salida);
+		Assert.True(File.Exists(Path.Combine(app.Datos, "appdata", "db", "MedicamentosDB.db")));
+		Assert.Contains("\"Timestamp\":3", File.ReadAllText(Path.Combine(app.Datos, "appdata", "bbddinfo.json")));
+	}
+
+	[Fact]
+	public async Task Descarga_QueFallaDosVeces_AvisaYVuelve()
+	{
+		using var servicio = new ServicioLento(0, $"http://127.0.0.1:{Proceso.PuertoLibre()}/bbdd.zip");
+		using var app = await App.Inicia(new() { ["Username"] = "ana", ["Token"] = "t" }, servicio.Url);
+		app.Espera("ALERT: ¿Descargar la BBDD");
+		app.Envia("1");
+		app.Espera("ALERT: No se ha podido descargar la BBDD");
+		app.Envia("1");
+		app.Espera("NAVIGATED: MainPage");
+		Assert.False(File.Exists(Path.Combine(app.Datos, "appdata", "bbddinfo.json")));
+	}
+
 	[Fact]
 	public async Task BaseNueva_DispositivoRegistrado_OfreceActualizar()
 	{
@@ -106,5 +181,20 @@ public class DescargaTests
 		Assert.True(File.Exists(zip));
 		Assert.Contains("\"Timestamp\":9", File.ReadAllText(Path.Combine(app.Datos, "appdata", "bbddinfo.json")));
 		File.Delete(zip);
+	}
+
+	[Fact]
+	public async Task Logo_Continuar_UnArchivoQueNoEsZipAvisa()
+	{
+		using var servidor = Servidor.Inicia();
+		string archivo = Path.Combine(Path.GetTempPath(), $"botplus-test-{Guid.NewGuid():N}.zip");
+		File.WriteAllText(archivo, "no es un zip");
+		using var app = await AbreDescarga(servidor);
+		app.Envia("2");
+		app.Espera("PICK:");
+		app.Envia(archivo);
+		app.Espera("ALERT: No se ha podido instalar la BBDD");
+		Assert.False(File.Exists(Path.Combine(app.Datos, "appdata", "bbddinfo.json")));
+		File.Delete(archivo);
 	}
 }
