@@ -68,9 +68,8 @@ namespace BotPlusApp.AccesoDB
             if (db == null) {
                 db = GetDB(dataBaseName);
             }
-            // One search word can match many dictionary words, and any of them counts. A failed
-            // dictionary lookup matches none.
-            var cods2 = GetCodsPal(pal, opb)?.ToList() ?? new List<int>();
+            // One search word can match many dictionary words, and any of them counts.
+            var cods2 = GetCodsPal(pal, opb).ToList();
             string query = "Select * FROM INDICEPALABRAS WHERE IDPALABRA IN ( " + string.Join(",", cods2.ToArray()) + ") ";
             if (cods == null) {
                 cods = new List<int>();
@@ -94,7 +93,7 @@ namespace BotPlusApp.AccesoDB
             if (db == null) {
                 db = GetDB(dataBaseName);
             }
-            var cods2 = GetCodsPal(pal, opb)?.ToList() ?? new List<int>();
+            var cods2 = GetCodsPal(pal, opb).ToList();
             string query = "Select * FROM INDICEPALABRASPA WHERE IDPALABRA IN ( " + string.Join(",", cods2.ToArray()) + ") ";
             if (cods == null) {
                 cods = new List<int>();
@@ -117,7 +116,7 @@ namespace BotPlusApp.AccesoDB
             if (db == null) {
                 db = GetDB(dataBaseName);
             }
-            var cods2 = GetCodsPal(pal, opb)?.ToList() ?? new List<int>();
+            var cods2 = GetCodsPal(pal, opb).ToList();
             string query = "Select * FROM INDICEPALABRASASO WHERE IDPALABRA IN ( " + string.Join(",", cods2.ToArray()) + ") ";
             if (cods == null) {
                 cods = new List<int>();
@@ -140,7 +139,7 @@ namespace BotPlusApp.AccesoDB
             if (db == null) {
                 db = GetDB(dataBaseName);
             }
-            var cods2 = GetCodsPal(pal, opb)?.ToList() ?? new List<int>();
+            var cods2 = GetCodsPal(pal, opb).ToList();
             string query = "Select * FROM INDICEPALABRASPATOLO WHERE IDPALABRA IN ( " + string.Join(",", cods2.ToArray()) + ") ";
             if (cods == null) {
                 cods = new List<int>();
@@ -156,7 +155,7 @@ namespace BotPlusApp.AccesoDB
         }
 
         /// <summary>
-        /// Returns the dictionary word ids whose text matches pal. Returns null if the query
+        /// Returns the dictionary word ids whose text matches pal. Returns no ids if the query
         /// throws.
         /// </summary>
         public static IEnumerable<int> GetCodsPal(string pal, int opb = 1, SQLiteConnection db = null) {
@@ -193,7 +192,7 @@ namespace BotPlusApp.AccesoDB
                 }
                 return qr.Select(item => item.Codigo);
             } catch (Exception) { }
-            return null;
+            return new List<int>();
         }
 
         /// <summary>
