@@ -89,10 +89,7 @@ public class DescargaTests
 	public async Task Descarga_UnaPausaDeLaRedNoLaDaPorTerminada()
 	{
 		using var servicio = new ServicioLento(4);
-		using var app = await App.Inicia(new() { ["Username"] = "ana", ["Token"] = "t" }, servicio.Url);
-		app.Espera("ALERT: ¿Descargar la BBDD");
-		app.Envia("1");
-		app.Espera("PAGE: DownloadPage");
+		using var app = await AceptaDescarga(servicio.Url);
 		app.Espera("NAVIGATED: MainPage");
 		Assert.DoesNotContain("Ha habido un problema", app.Salida);
 		Assert.True(File.Exists(Path.Combine(app.Datos, "appdata", "db", "MedicamentosDB.db")));
@@ -103,9 +100,7 @@ public class DescargaTests
 	public async Task Descarga_QueFallaDosVeces_AvisaYVuelve()
 	{
 		using var servicio = new ServicioLento(0, $"http://127.0.0.1:{Proceso.PuertoLibre()}/bbdd.zip");
-		using var app = await App.Inicia(new() { ["Username"] = "ana", ["Token"] = "t" }, servicio.Url);
-		app.Espera("ALERT: ¿Descargar la BBDD");
-		app.Envia("1");
+		using var app = await AceptaDescarga(servicio.Url);
 		app.Espera("ALERT: No se ha podido descargar la BBDD");
 		app.Envia("1");
 		app.Espera("NAVIGATED: MainPage");
@@ -141,12 +136,19 @@ public class DescargaTests
 		app.Espera("QUIT");
 	}
 
-	static async Task<App> AbreDescarga(Servidor servidor)
+	/// <summary>Starts a signed-in app with no database and accepts the download it offers.</summary>
+	static async Task<App> AceptaDescarga(string urlServicio)
 	{
-		var app = await App.Inicia(new() { ["Username"] = "ana", ["Token"] = "t" }, servidor.Url);
+		var app = await App.Inicia(new() { ["Username"] = "ana", ["Token"] = "t" }, urlServicio);
 		app.Espera("ALERT: ¿Descargar la BBDD");
 		app.Envia("1");
 		app.Espera("PAGE: DownloadPage");
+		return app;
+	}
+
+	static async Task<App> AbreDescarga(Servidor servidor)
+	{
+		var app = await AceptaDescarga(servidor.Url);
 		app.Envia("tap");
 		app.Espera("ALERT: ¿No puede descargar la BBDD?");
 		return app;
