@@ -75,7 +75,7 @@ public partial class MainPage : ContentPage
 
     }
 
-    void DoSomething()
+    void AvisaCambioDeOrientacion()
     {
         if (botplusView != null)
         {
@@ -348,8 +348,7 @@ public partial class MainPage : ContentPage
             var url = URLAutenticacion + "BotPlusAppLastDatabase";
             var response = await client.GetAsync(url);
             var responseStr = await response.Content.ReadAsStringAsync();
-            DatabaseInfo dbInfo = System.Text.Json.JsonSerializer.Deserialize<DatabaseInfo>(responseStr);
-            return dbInfo;
+            return System.Text.Json.JsonSerializer.Deserialize<DatabaseInfo>(responseStr);
         } catch (Exception e)
         {
             // No answer from the service: null, so the stored database info is kept.
@@ -387,8 +386,7 @@ public partial class MainPage : ContentPage
             var response = await client.PostAsync(url, content);
             var responseString = await response.Content.ReadAsStringAsync();
 
-            BotPlusAppCheckDeviceResponse checkResp = System.Text.Json.JsonSerializer.Deserialize<BotPlusAppCheckDeviceResponse>(responseString);
-            return checkResp;
+            return System.Text.Json.JsonSerializer.Deserialize<BotPlusAppCheckDeviceResponse>(responseString);
         }
         catch (Exception e)
         {
@@ -541,9 +539,9 @@ public partial class MainPage : ContentPage
                             {
                                 // Only the name search text is URL-decoded and trimmed. The search
                                 // mode stored in preferences, default 1, is applied to it.
-                                string pharse = WebUtility.UrlDecode(splitted[3]).Trim();
+                                string phrase = WebUtility.UrlDecode(splitted[3]).Trim();
                                 int optBusqueda = Preferences.Get("OpcionBusqueda", 1);
-                                List<ResultadoBusquedaBoPlusApp> res = DBClass.GetMedsBInicio(pharse, optBusqueda).ToList();
+                                List<ResultadoBusquedaBoPlusApp> res = DBClass.GetMedsBInicio(phrase, optBusqueda).ToList();
                                 resjson = JsonConvert.SerializeObject(new ConjuntoResultados { Resultados = res, Titulo = "" });
                             }
                             break;
@@ -831,16 +829,16 @@ public partial class MainPage : ContentPage
                             if (splitted.Length > 3)
                             {
                                 string cod = splitted[3];
-                                int nivel2 = DBClass.GetNivelGrupoVM(cod);
+                                int nivelGVM = DBClass.GetNivelGrupoVM(cod);
                                 ConjuntoResultados conj = new ConjuntoResultados();
                                 // A level of 0 means the code matched no VM group, and the result
                                 // then has no title or rows.
-                                if (nivel2 >0)
+                                if (nivelGVM >0)
                                 {
-                                    var txtM = DBClass.GetGrupoVM(cod, nivel2);
+                                    var txtM = DBClass.GetGrupoVM(cod, nivelGVM);
                                     if (txtM != null)
                                     {
-                                        List<ResultadoBusquedaBoPlusApp> res = DBClass.GetMedsByGTVM(cod, nivel2).ToList();
+                                        List<ResultadoBusquedaBoPlusApp> res = DBClass.GetMedsByGTVM(cod, nivelGVM).ToList();
                                         conj.Resultados = res;
                                         conj.Titulo = "Descripción clínica AEMPS " + txtM.Descripcion;
                                     }
@@ -1090,7 +1088,7 @@ public partial class MainPage : ContentPage
                                 if (epig != null)
                                     textos.PatologiasContraindicadas = DBClass.GetContraindicaciones(epig.IdsTextos, DBEnfRel);
 
-                                epig = textos.Epigrafes.ToList().Find(e => e.IdEpigrafe == 3);
+                                epig = textos.Epigrafes.ToList().Find(e => e.IdEpigrafe == (int)enumTipoEpigrafe.Indicaciones);
                                 if (epig != null)
                                     textos.PatologiasIndicadas = DBClass.GetIndicaciones(epig.IdsTextos, DBEnfRel);
 
@@ -1121,7 +1119,7 @@ public partial class MainPage : ContentPage
                                 if (epig != null)
                                     textos.PatologiasContraindicadas = DBClass.GetContraindicaciones(epig.IdsTextos, DBEnfRel);
 
-                                epig = textos.Epigrafes.ToList().Find(e => e.IdEpigrafe == 3);
+                                epig = textos.Epigrafes.ToList().Find(e => e.IdEpigrafe == (int)enumTipoEpigrafe.Indicaciones);
                                 if (epig != null)
                                     textos.PatologiasIndicadas = DBClass.GetIndicaciones(epig.IdsTextos, DBEnfRel);
 
@@ -1498,13 +1496,13 @@ public partial class MainPage : ContentPage
                             if (splitted.Length > 8)
                             {
                                 ConjuntoResultados conj = new ConjuntoResultados();
-                                string pharse = splitted[3];
+                                string phrase = splitted[3];
                                 string formafarms = splitted[4];
                                 int idPA = Convert.ToInt32(splitted[5]);
                                 int idLab = Convert.ToInt32(splitted[6]);
                                 long dashini = Convert.ToInt64(splitted[7]);
                                 long dashfin = Convert.ToInt64(splitted[8]);
-                                conj.Resultados = DBClass.GetMedsConAlertasCalidad(pharse, formafarms, idLab, idPA, dashini, dashfin).ToList();
+                                conj.Resultados = DBClass.GetMedsConAlertasCalidad(phrase, formafarms, idLab, idPA, dashini, dashfin).ToList();
                                 conj.Titulo = "Medicamentos con lotes retirados por alertas de calidad";
                                 resjson = JsonConvert.SerializeObject(conj);
                             }
@@ -1541,16 +1539,13 @@ public partial class MainPage : ContentPage
     {
         using var file = File.OpenRead(zippath);
 
-        String archivoEnString;
         using (var zip = new ZipArchive(file, ZipArchiveMode.Read))
         {
             var entry = zip.Entries.First();
 
-            var buffer = new byte[entry.Length];
             using (var sr = new StreamReader(entry.Open()))
             {
-                archivoEnString = await sr.ReadToEndAsync();
-                return archivoEnString;
+                return await sr.ReadToEndAsync();
             }
         }
     }
@@ -1640,8 +1635,7 @@ public partial class MainPage : ContentPage
             var response = await client.PostAsync(url, content);
             var responseString = await response.Content.ReadAsStringAsync();
 
-            BotPlusUserLoginResponse info = System.Text.Json.JsonSerializer.Deserialize<BotPlusUserLoginResponse>(responseString);
-            return info;
+            return System.Text.Json.JsonSerializer.Deserialize<BotPlusUserLoginResponse>(responseString);
         }
         catch (Exception ex)
         {
