@@ -275,7 +275,7 @@ static partial class DBClass
 						"LEFT JOIN PictogramasDF ON DF.CodigoDato = PictogramasDF.CodigoDato\r\n" +
 						"WHERE DF.Id = " + id;
 
-		return db.Query<DatoFarmaceutico>(sql).ToList(); ;
+		return db.Query<DatoFarmaceutico>(sql).ToList();
 	}
 
 	/// <summary>
@@ -678,11 +678,11 @@ static partial class DBClass
                     "left join ObservacionesComponentes on ObservacionesComponentes.IdObservacion = ObservacionesComponentesRel.IdObservacion\r\n" +
                     "where Componentes.IdCompos = " + id + " ";
 
-        var excipientes = db.Query<Componente>(sql);
-        if (excipientes == null)
-            excipientes = new List<Componente>();
+        var componentes = db.Query<Componente>(sql);
+        if (componentes == null)
+            componentes = new List<Componente>();
 
-        return excipientes;
+        return componentes;
     }
 
     /// <summary>

@@ -313,8 +313,7 @@ namespace BotPlusApp.AccesoDB
                 ep.IdsTextos.Add(ep.IdTexto);
                 for (int i = 1; i < data.ToList().Count; i++)
                 {
-                    var ep2 = data.ToList()[i];
-                    ep.IdsTextos.Add(ep2.IdTexto);
+                    ep.IdsTextos.Add(data.ToList()[i].IdTexto);
                 }
                 return ep;
             }
@@ -357,8 +356,7 @@ namespace BotPlusApp.AccesoDB
                 ep.IdsTextos.Add(ep.IdTexto);
                 for (int i = 1; i < data.ToList().Count; i++)
                 {
-                    var ep2 = data.ToList()[i];
-                    ep.IdsTextos.Add(ep2.IdTexto);
+                    ep.IdsTextos.Add(data.ToList()[i].IdTexto);
                 }
                 return ep;
             }
@@ -656,8 +654,7 @@ namespace BotPlusApp.AccesoDB
                 db = GetDB(pDB);
             }
             var quer = @"select * from Enfermedades where IdEnfermedad = " + id;
-            string nom = db.Query<Patologia>(quer).FirstOrDefault().Enfermedad;
-            return nom;
+            return db.Query<Patologia>(quer).FirstOrDefault().Enfermedad;
         }
     }
 }

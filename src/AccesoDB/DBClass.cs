@@ -47,16 +47,13 @@ namespace BotPlusApp.AccesoDB
         public static string GetDBPath(string dbName) {
             string path = Path.Combine(FileSystem.Current.AppDataDirectory, "db");
 
-            string fullpath = Path.Combine(path, dbName);
-
-            return fullpath;
+            return Path.Combine(path, dbName);
         }
 
         public static SQLiteConnection GetDB(string dbName) {
             // Read-only, with full mutex and a private cache, so several connections to the same
             // file can run side by side. The last argument stores DateTime values as ticks.
-            var connection = new SQLiteConnection(GetDBPath(dbName), SQLiteOpenFlags.ReadOnly | SQLiteOpenFlags.FullMutex | SQLiteOpenFlags.PrivateCache, true);
-            return connection;
+            return new SQLiteConnection(GetDBPath(dbName), SQLiteOpenFlags.ReadOnly | SQLiteOpenFlags.FullMutex | SQLiteOpenFlags.PrivateCache, true);
         }
         /// <summary>
         /// Finds the medicine ids indexed under any dictionary word that matches one search word. A
@@ -69,8 +66,8 @@ namespace BotPlusApp.AccesoDB
                 db = GetDB(dataBaseName);
             }
             // One search word can match many dictionary words, and any of them counts.
-            var cods2 = GetCodsPal(pal, opb).ToList();
-            string query = "Select * FROM INDICEPALABRAS WHERE IDPALABRA IN ( " + string.Join(",", cods2.ToArray()) + ") ";
+            var codsPal = GetCodsPal(pal, opb).ToList();
+            string query = "Select * FROM INDICEPALABRAS WHERE IDPALABRA IN ( " + string.Join(",", codsPal.ToArray()) + ") ";
             if (cods == null) {
                 cods = new List<int>();
             }
@@ -93,8 +90,8 @@ namespace BotPlusApp.AccesoDB
             if (db == null) {
                 db = GetDB(dataBaseName);
             }
-            var cods2 = GetCodsPal(pal, opb).ToList();
-            string query = "Select * FROM INDICEPALABRASPA WHERE IDPALABRA IN ( " + string.Join(",", cods2.ToArray()) + ") ";
+            var codsPal = GetCodsPal(pal, opb).ToList();
+            string query = "Select * FROM INDICEPALABRASPA WHERE IDPALABRA IN ( " + string.Join(",", codsPal.ToArray()) + ") ";
             if (cods == null) {
                 cods = new List<int>();
             }
@@ -116,8 +113,8 @@ namespace BotPlusApp.AccesoDB
             if (db == null) {
                 db = GetDB(dataBaseName);
             }
-            var cods2 = GetCodsPal(pal, opb).ToList();
-            string query = "Select * FROM INDICEPALABRASASO WHERE IDPALABRA IN ( " + string.Join(",", cods2.ToArray()) + ") ";
+            var codsPal = GetCodsPal(pal, opb).ToList();
+            string query = "Select * FROM INDICEPALABRASASO WHERE IDPALABRA IN ( " + string.Join(",", codsPal.ToArray()) + ") ";
             if (cods == null) {
                 cods = new List<int>();
             }
@@ -139,8 +136,8 @@ namespace BotPlusApp.AccesoDB
             if (db == null) {
                 db = GetDB(dataBaseName);
             }
-            var cods2 = GetCodsPal(pal, opb).ToList();
-            string query = "Select * FROM INDICEPALABRASPATOLO WHERE IDPALABRA IN ( " + string.Join(",", cods2.ToArray()) + ") ";
+            var codsPal = GetCodsPal(pal, opb).ToList();
+            string query = "Select * FROM INDICEPALABRASPATOLO WHERE IDPALABRA IN ( " + string.Join(",", codsPal.ToArray()) + ") ";
             if (cods == null) {
                 cods = new List<int>();
             }
@@ -163,21 +160,21 @@ namespace BotPlusApp.AccesoDB
             if (db == null) {
                 db = GetDB(dataBaseName);
             }
-            string paraseo = pal + "%";
+            string patron = pal + "%";
             // Words longer than three letters match anywhere in the dictionary word when opb is 1.
             // Shorter words, or any other opb, only match as a prefix, which keeps short inputs
             // from matching too widely. So "para" becomes "%para%", while "par" becomes "par%".
             if (pal.Length > 3 && opb == 1) {
-                paraseo = "%" + pal + "%";
+                patron = "%" + pal + "%";
             } else {
-                paraseo = pal + "%";
+                patron = pal + "%";
             }
             // Accents come off only after the wildcards are added. The comparison relies on the
             // NOACCENTS collation on the database side.
-            paraseo = QuitaAcentos(paraseo);
+            patron = QuitaAcentos(patron);
             string query = "Select IDPALABRA As Codigo, PALABRA AS VALOR from PALABRAS WHERE PALABRA LIKE ? COLLATE NOACCENTS";
             try {
-                IEnumerable<CodigoValor> qr =  db.Query<CodigoValor>(query, paraseo);
+                IEnumerable<CodigoValor> qr =  db.Query<CodigoValor>(query, patron);
                 // QuitaAcentos turns ñ into "_", which is LIKE's single-character wildcard, so
                 // "año" searches as "a_o%" and also brings back "ano..." words. This filter keeps
                 // only words that really contain the typed text, compared without case.
@@ -236,14 +233,14 @@ namespace BotPlusApp.AccesoDB
                 db = GetDB(dataBaseName);
             }
             List<ResultadoBusquedaBoPlusApp> res;
-            List<string> txt2 = SeparaPalabras(txt).ToList();
+            List<string> palabras = SeparaPalabras(txt).ToList();
             List<int> cods = new List<int>();
             bool sal = false;
-            if (txt2.Count > 0) {
-                for (int i = 0; i < txt2.Count && !sal; i++) {
+            if (palabras.Count > 0) {
+                for (int i = 0; i < palabras.Count && !sal; i++) {
                     // Earlier results are passed in so this word only keeps ids that also matched
                     // the words before it.
-                    cods = GetEspeunicsPal(txt2[i], cods, opb)?.ToList();
+                    cods = GetEspeunicsPal(palabras[i], cods, opb)?.ToList();
                     if(cods != null) {
                         if(cods.Count <= 0) {
                             sal = true;
@@ -333,12 +330,12 @@ namespace BotPlusApp.AccesoDB
                 db = GetDB(dataBaseName);
             }
             List<ResultadoBusquedaBoPlusApp> res;
-            List<string> txt2 = SeparaPalabras(txt).ToList();
+            List<string> palabras = SeparaPalabras(txt).ToList();
             List<int> cods = new List<int>();
             bool sal = false;
-            if (txt2.Count > 0) {
-                for (int i = 0; i < txt2.Count && !sal; i++) {
-                    cods = GetEspeunicsPAPal(txt2[i], cods, opb)?.ToList();
+            if (palabras.Count > 0) {
+                for (int i = 0; i < palabras.Count && !sal; i++) {
+                    cods = GetEspeunicsPAPal(palabras[i], cods, opb)?.ToList();
                     if (cods != null) {
                         if (cods.Count <= 0) {
                             sal = true;
@@ -374,12 +371,12 @@ namespace BotPlusApp.AccesoDB
                 db = GetDB(dataBaseName);
             }
             List<ResultadoBusquedaBoPlusApp> res;
-            List<string> txt2 = SeparaPalabras(txt).ToList();
+            List<string> palabras = SeparaPalabras(txt).ToList();
             List<int> cods = new List<int>();
             bool sal = false;
-            if (txt2.Count > 0) {
-                for (int i = 0; i < txt2.Count && !sal; i++) {
-                    cods = GetEspeunicsAsoPal(txt2[i], cods, opb)?.ToList();
+            if (palabras.Count > 0) {
+                for (int i = 0; i < palabras.Count && !sal; i++) {
+                    cods = GetEspeunicsAsoPal(palabras[i], cods, opb)?.ToList();
                     if (cods != null) {
                         if (cods.Count <= 0) {
                             sal = true;
@@ -448,12 +445,12 @@ namespace BotPlusApp.AccesoDB
                 db = GetDB(dataBaseName);
             }
             List<ResultadoBusquedaBoPlusApp> res;
-            List<string> txt2 = SeparaPalabras(txt).ToList();
+            List<string> palabras = SeparaPalabras(txt).ToList();
             List<int> cods = new List<int>();
             bool sal = false;
-            if (txt2.Count > 0) {
-                for (int i = 0; i < txt2.Count && !sal; i++) {
-                    cods = GetEspeunicsPatoPal(txt2[i], cods, opb)?.ToList();
+            if (palabras.Count > 0) {
+                for (int i = 0; i < palabras.Count && !sal; i++) {
+                    cods = GetEspeunicsPatoPal(palabras[i], cods, opb)?.ToList();
                     if (cods != null) {
                         if (cods.Count <= 0) {
                             sal = true;
