@@ -253,8 +253,7 @@ namespace BotPlusApp.AccesoDB
                 query += @" and Advertencias.IdTipo=" + idTipo.ToString();
             }
             
-            IEnumerable<MensajesConPicto> datos = db.Query<MensajesConPicto>(query);
-            return datos;
+            return db.Query<MensajesConPicto>(query);
         }
 
         /// <summary>
@@ -277,9 +276,7 @@ namespace BotPlusApp.AccesoDB
             }
             query += @"    GROUP BY Advertencias.IdMensaje, Advertencias.Mensaje, Advertencias.Archivo ";
 
-            IEnumerable<MensajesConPicto> datos = db.Query<MensajesConPicto>(query);
-            
-            return datos;
+            return db.Query<MensajesConPicto>(query);
         }
 
         /// <summary>

@@ -176,8 +176,7 @@ namespace BotPlusApp.AccesoDB
                         where IdMed = " + id.ToString() + @"
                         and Fecha = ? ";
             
-            IEnumerable<CambioHistorico> cambios = db.Query<CambioHistorico>(sql, fecha);
-            return cambios;
+            return db.Query<CambioHistorico>(sql, fecha);
         }
         
         /// <summary>
@@ -199,8 +198,7 @@ namespace BotPlusApp.AccesoDB
                         where IdPA = " + id.ToString() + @"
                         and Fecha = ? ";
             
-            IEnumerable<CambioHistorico> cambios = db.Query<CambioHistorico>(sql, fecha);
-            return cambios;
+            return db.Query<CambioHistorico>(sql, fecha);
         }
         
         /// <summary>
@@ -222,8 +220,7 @@ namespace BotPlusApp.AccesoDB
                         where IdPA in (" + string.Join(",", ids) + @")
                         and Fecha = ? ";
             
-            IEnumerable<CambioHistorico> cambios = db.Query<CambioHistorico>(sql, fecha);
-            return cambios;
+            return db.Query<CambioHistorico>(sql, fecha);
         }
         
         /// <summary>
@@ -339,8 +336,7 @@ namespace BotPlusApp.AccesoDB
                                 LEFT JOIN SABORES AS S ON (S.CODSABOR=I.CODSABOR) 
                                 LEFT JOIN FORMAS AS F ON (F.CODFORMA=I.CODFORMA) 
                         WHERE ESPEUNIC =  " + id.ToString();
-            IEnumerable<RegistroIdentificacion> registros = db.Query<RegistroIdentificacion>(sql);
-            return registros;
+            return db.Query<RegistroIdentificacion>(sql);
         }
         
         /// <summary>
@@ -376,8 +372,8 @@ namespace BotPlusApp.AccesoDB
                     bool colorDobleVisible = false;
                     bool ranuraVisible = tipoIdentificacion == "CO";
                     bool tamVisible = tipoIdentificacion == "CO";
-                    bool inscripcionablesVisible = (tipoIdentificacion != "JA") && tipoIdentificacion != "" && tipoIdentificacion != null;
-                    bool inscripcionVisible = false;
+                    bool inscripcionVisible = (tipoIdentificacion != "JA") && tipoIdentificacion != "" && tipoIdentificacion != null;
+                    bool inscripcionDobleVisible = false;
                     bool dibujoVisible = (tipoIdentificacion != "JA") && tipoIdentificacion != "" && tipoIdentificacion != null;
                     bool saborVisible = (tipoIdentificacion == "JA");
                     // With more than one composition, each record becomes its own row. Otherwise a
@@ -394,7 +390,7 @@ namespace BotPlusApp.AccesoDB
                         RegistroIdentificacion registroIdentificacion = registros.ToList()[i];
 
                         colorDobleVisible = (colorDobleVisible || ((tipoIdentificacion != "JA") && (registroIdentificacion.NombreColor1 != "") && (registroIdentificacion.NombreColor2 != "") && (registroIdentificacion.NombreColor1 != null) && (registroIdentificacion.NombreColor2 != null))); 
-                        inscripcionVisible = (inscripcionVisible || ((tipoIdentificacion != "JA") && (registroIdentificacion.InscripcionA != "") && (registroIdentificacion.InscripcionB != "") && (registroIdentificacion.InscripcionA != null) && (registroIdentificacion.InscripcionB != null)));
+                        inscripcionDobleVisible = (inscripcionDobleVisible || ((tipoIdentificacion != "JA") && (registroIdentificacion.InscripcionA != "") && (registroIdentificacion.InscripcionB != "") && (registroIdentificacion.InscripcionA != null) && (registroIdentificacion.InscripcionB != null)));
                         saborVisible = (saborVisible || ((tipoIdentificacion == "CO") && (registroIdentificacion.NombreSabor != null) && (registroIdentificacion.NombreSabor != "")));
                     }
                     // The order of titles here sets the order in which every row must add its
@@ -414,9 +410,9 @@ namespace BotPlusApp.AccesoDB
                     }
                     if (ranuraVisible) identificacionMUH.Titulos.Add("Ranura");
                     if (tamVisible) identificacionMUH.Titulos.Add("Longitud");
-                    if (inscripcionablesVisible)
+                    if (inscripcionVisible)
                     { 
-                        if (!inscripcionVisible)
+                        if (!inscripcionDobleVisible)
                         {
                             identificacionMUH.Titulos.Add("Inscripción"); 
                         }
@@ -506,7 +502,7 @@ namespace BotPlusApp.AccesoDB
                                     datosIdentificacion.Valores.Add("");
                                 }
                             }
-                            if (inscripcionablesVisible) 
+                            if (inscripcionVisible) 
                             {
                                 string inscripcion = "";
                                 // The two inscriptions are joined with the "#@#@#@#" marker into
@@ -620,7 +616,7 @@ namespace BotPlusApp.AccesoDB
                             // Unlike the per-composition branch, InscripcionA is appended even
                             // when empty. The result is the same, because an empty string adds
                             // nothing.
-                            if (inscripcionablesVisible) 
+                            if (inscripcionVisible) 
                             {
                                 string inscripcion = "";
                                 if (registroIdentificacion.InscripcionA != null) inscripcion = inscripcion + registroIdentificacion.InscripcionA;
@@ -667,8 +663,7 @@ namespace BotPlusApp.AccesoDB
                         WHERE LOTESALERTA.IDALERTA =" + idAlerta.ToString() + @"
                         AND LOTESALERTA.ESPEUNIC = " + idMed.ToString() + " ";
             
-            IEnumerable<Lote> lotes = db.Query<Lote>(sql);
-            return lotes;
+            return db.Query<Lote>(sql);
         } 
                 
         /// <summary>

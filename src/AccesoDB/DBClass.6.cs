@@ -16,7 +16,7 @@ namespace BotPlusApp.AccesoDB
         /// so one method serves the product, dosage form, ATC groups, ingredients, messages,
         /// alerts, activities and conditions.
         /// </summary>
-        public static IEnumerable<Documento> GetDocumentosMed(string idMed, string tablamultimedia, string tablarelacion, string campoclave, bool clavesstring, int tipo = 0, SQLiteConnection db = null)
+        public static IEnumerable<Documento> GetDocumentosMed(string valorclave, string tablamultimedia, string tablarelacion, string campoclave, bool clavesstring, int tipo = 0, SQLiteConnection db = null)
         {
             string dbFile = "MultimediaDB.db";
             if (db == null) db = GetDB(dbFile);
@@ -37,11 +37,11 @@ namespace BotPlusApp.AccesoDB
             if (clavesstring)
             {
                 qry += " WHERE ESPEMULT." + campoclave + " = ? ";
-                args = new object[] { idMed };
+                args = new object[] { valorclave };
             }
             else
             {
-                qry += " WHERE ESPEMULT." + campoclave + " = " + idMed.ToString() + " ";
+                qry += " WHERE ESPEMULT." + campoclave + " = " + valorclave.ToString() + " ";
             }
             // A tipo of 0 or less means every document type is returned.
             if (tipo > 0)
@@ -111,7 +111,7 @@ namespace BotPlusApp.AccesoDB
                             dt.IdTipo = docs.ToList()[i].IdTipo;
                             dt.Tipo = docs.ToList()[i].Tipo;
                             ((List<Documento>)dt.Documentos).Add(docs.ToList()[i]);
-                            ((List<DocumentosDeTipo>)info).Add(dt);
+                            info.Add(dt);
                         }
                         else
                         {
@@ -213,14 +213,14 @@ namespace BotPlusApp.AccesoDB
 
                 // Double quotes become single quotes. Empty (null) observations stay null.
                 ps.Observaciones = ps.Observaciones?.Replace("\"", "'");
-                // Steps 192-194 first reduce every line break to a single "\r" and then to a
+                // The three lines below first reduce every line break to a single "\r" and then to a
                 // single "\r\n". That is why the order matters: doubling before normalising would
                 // turn "\r\n" pairs into four breaks.
                 ps.Observaciones = ps.Observaciones?.Replace("\r\n", "\r");
                 ps.Observaciones = ps.Observaciones?.Replace("\n", "\r");
                 ps.Observaciones = ps.Observaciones?.Replace("\r", "\r\n");
                 // Every break is doubled so each line becomes its own paragraph. For example
-                // "a\nb" becomes "a\r\n\r\nb", and "a\n\nb" gives four breaks, which step 196
+                // "a\nb" becomes "a\r\n\r\nb", and "a\n\nb" gives four breaks, which the line after it
                 // brings back to two.
                 ps.Observaciones = ps.Observaciones?.Replace("\r\n", "\r\n\r\n");
                 ps.Observaciones = ps.Observaciones?.Replace("\r\n\r\n\r\n\r\n", "\r\n\r\n");
@@ -510,7 +510,7 @@ namespace BotPlusApp.AccesoDB
             GrupoATC atc5 = GetGrupoATC(gtcod, 5);
 
             //Cogemos las patologias a través de los epigrafes
-            List<EpigrafeTexto> eptextos = GetEpigrafes(id, 3).ToList();
+            List<EpigrafeTexto> eptextos = GetEpigrafes(id, (int)enumTipoEpigrafe.Indicaciones).ToList();
             List<Patologia> patologias = null;
             if(eptextos != null)
             {
