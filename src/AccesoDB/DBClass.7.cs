@@ -124,10 +124,10 @@ namespace BotPlusApp.AccesoDB
                     if (ficha.DatosF.FindIndex(dato => dato.CodigoDato == "PO") >= 0)
                         ficha.CodTipoRegistro = "PO";
 
-                    FichaSimpleMUH fichaGenericsMed = GetDatosGeneralesMed(id);
+                    FichaSimpleMUH fichaDatosGenerales = GetDatosGeneralesMed(id);
                     // The general medicine data is copied over the record built so far and may
                     // overwrite values taken from the first copy.
-                    ficha = CopyValues(ficha, fichaGenericsMed);
+                    ficha = CopyValues(ficha, fichaDatosGenerales);
                     ficha.FormaFarma = GetFormaFarma(ficha.IdFormaFarma);
                     db = GetDB("TablasAuxDB.db");
                     ficha.Apartados = GetApartados(id);
@@ -299,8 +299,7 @@ namespace BotPlusApp.AccesoDB
                             WHERE SINOLO.CODIGOEN = {id.ToString()}
                             ORDER BY 1
                         ";
-            IEnumerable<string> lisSinonimias = db.Query<CodigoValor>(query).Select(item => item.Valor);
-            return lisSinonimias;
+            return db.Query<CodigoValor>(query).Select(item => item.Valor);
         }
 
         public static IEnumerable<DocumentosDeTipo> GetDocumentosPAT(int id, int idTipo, SQLiteConnection db = null)
@@ -320,8 +319,7 @@ namespace BotPlusApp.AccesoDB
                 // wins.
                 lisDocs = lisDocs.GroupBy(x => x.IdDocumento)
                              .Select(x => x.First()).ToList();
-                IEnumerable<DocumentosDeTipo> lisRet = OrganizaDocumentos(lisDocs);
-                return lisRet.ToList();
+                return OrganizaDocumentos(lisDocs).ToList();
             }
             return new List<DocumentosDeTipo>();
         }
@@ -606,8 +604,8 @@ namespace BotPlusApp.AccesoDB
                     for (int j = 0; j < diIdPasel2[intArt.IdPA2].Count; j++)
                     {
                         Interaccion arti = ClonaInteraccion(intArt);
-                        arti = ActualizaDatos1(arti, diIdPasel1[intArt.IdPA1][i]);
-                        arti = ActualizaDatos2(arti, diIdPasel2[intArt.IdPA2][j]);
+                        arti = ActualizaSeleccion1(arti, diIdPasel1[intArt.IdPA1][i]);
+                        arti = ActualizaSeleccion2(arti, diIdPasel2[intArt.IdPA2][j]);
                         lisInter.Add(arti);
                     }
             }

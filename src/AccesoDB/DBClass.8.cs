@@ -105,9 +105,7 @@ namespace BotPlusApp.AccesoDB
 
             // Both halves must keep the same columns in the same order, or the UNION will not line
             // up with the InteraccionSimple properties.
-            var rows = db!.Query<InteraccionSimple>(sql);
-
-            return rows;
+            return db!.Query<InteraccionSimple>(sql);
         }
 
         /// <summary>
@@ -124,8 +122,8 @@ namespace BotPlusApp.AccesoDB
             {
                 db = GetDB(nombreBase);
             }
-            string to1 = "Medicamento uso humano";
-            if (codTipo == "ASOH") to1 = "Asociación" ;
+            string tipoRegistro = "Medicamento uso humano";
+            if (codTipo == "ASOH") tipoRegistro = "Asociación" ;
 
 
             // The first half puts the medicine on side 1, matched through COD1A. The second half
@@ -136,7 +134,7 @@ namespace BotPlusApp.AccesoDB
                                 INTSEMAFORO.DesValor AS DesSemaforo,
                                 " + idMed.ToString() +@" as IdSel1,
                                 ? AS TxtSel1,
-                                '" + to1 + @"' AS TipoRegistro1,
+                                '" + tipoRegistro + @"' AS TipoRegistro1,
                                 ? AS CodTipoRegistro1,
                                 'E' AS Tip1,
                                 InteraccionesPA.COD1A AS IdPA1,
@@ -183,7 +181,7 @@ namespace BotPlusApp.AccesoDB
                                 RTRIM(PA1.Valor) AS PA1,
                                 " + idMed.ToString() + @" as IdSel2,
                                 ? AS TxtSel2,
-                                '" + to1 + @"' AS TipoRegistro2,
+                                '" + tipoRegistro + @"' AS TipoRegistro2,
                                 ? AS CodTipoRegistro2,
                                 'E' AS Tip2,
                                 InteraccionesPA.COD2A AS IdPA2,
@@ -216,8 +214,7 @@ namespace BotPlusApp.AccesoDB
             // The four ? placeholders are filled by position: name and code for side 1, then name
             // and code for side 2. The argument order has to follow the placeholder order in the
             // SQL text. A null name or code is bound as an empty string.
-            var rows = db!.Query<InteraccionSimple>(sql, nombre ?? "", codTipo ?? "", nombre ?? "", codTipo ?? "");
-            return rows;
+            return db!.Query<InteraccionSimple>(sql, nombre ?? "", codTipo ?? "", nombre ?? "", codTipo ?? "");
         }
 
         /// <summary>
@@ -272,8 +269,7 @@ namespace BotPlusApp.AccesoDB
                             LEFT JOIN INTSIG ON INTSIG.INTSIG = INTERAS.INTSIG
                             ";
 
-            var rows = db!.Query<InteraccionSimple>(sql);
-            return rows;
+            return db!.Query<InteraccionSimple>(sql);
         }
 
         /// <summary>
@@ -303,10 +299,10 @@ namespace BotPlusApp.AccesoDB
                             @"
                             ";
 
-            var rows = db!.Query<CodigoValor>(sql).FirstOrDefault(); //CUIDADO: PUEDE DEVOLVER NULL
-            if (rows != null)
+            var row = db!.Query<CodigoValor>(sql).FirstOrDefault(); //CUIDADO: PUEDE DEVOLVER NULL
+            if (row != null)
             {
-                return rows.Codigo;
+                return row.Codigo;
             }
             else
             {
@@ -470,7 +466,7 @@ namespace BotPlusApp.AccesoDB
         /// looks up 123456. Below 8000000 it is an active ingredient. At 8000000 or above, side 1
         /// is left as it was. The passed instance is changed and then returned.
         /// </summary>
-        public static Interaccion ActualizaDatos1(Interaccion inter, int idSel)
+        public static Interaccion ActualizaSeleccion1(Interaccion inter, int idSel)
         { 
             // In this range the name comes from PA1 with no database lookup, so PA1 must already
             // be filled.
@@ -526,10 +522,10 @@ namespace BotPlusApp.AccesoDB
         }
 
         /// <summary>
-        /// Mirror of ActualizaDatos1 for side 2, with the same ranges and the same offset of
+        /// Mirror of ActualizaSeleccion1 for side 2, with the same ranges and the same offset of
         /// 3000000 for the medicine range below 4000000.
         /// </summary>
-        public static Interaccion ActualizaDatos2(Interaccion inter, int idSel)
+        public static Interaccion ActualizaSeleccion2(Interaccion inter, int idSel)
         {
             // Uses PA2 as the name, so PA2 must already be filled.
             if (idSel < 50000)
@@ -583,7 +579,7 @@ namespace BotPlusApp.AccesoDB
         // A PARTIR DEL ID DEVUELVE EL TIPO, COD TIPO, ID Y NOMBRE DEL INTERACTOR - SOLO INTERACCIONES PA y MED
         public static void GetDatosRegistroPorIdInter( int id, out string codTipo, out string tipo , out int idSel ,out string txt)
         {
-			// Uses the same ranges as ActualizaDatos1, but every id of 6000000 or more is treated
+			// Uses the same ranges as ActualizaSeleccion1, but every id of 6000000 or more is treated
 			// as an active ingredient. This means the out values are always assigned, as C#
 			// requires. Names are always looked up, including for ids below 50000.
 			if (id < 50000)
@@ -651,12 +647,12 @@ namespace BotPlusApp.AccesoDB
                             @"
                             ";
 
-            var rows = db!.Query<CodigoValor>(sql).FirstOrDefault(); //CUIDADO: PUEDE DEVOLVER NULL
-            if (rows != null)
+            var row = db!.Query<CodigoValor>(sql).FirstOrDefault(); //CUIDADO: PUEDE DEVOLVER NULL
+            if (row != null)
             {
                 // Trim removes both leading and trailing spaces, not just the trailing ones that
                 // RTRIM removes elsewhere.
-                return rows.Valor.Trim();
+                return row.Valor.Trim();
             }
             else
             {
@@ -681,10 +677,10 @@ namespace BotPlusApp.AccesoDB
                             @"
                             ";
 
-            var rows = db!.Query<CodigoValor>(sql).FirstOrDefault(); //CUIDADO: PUEDE DEVOLVER NULL
-            if (rows != null)
+            var row = db!.Query<CodigoValor>(sql).FirstOrDefault(); //CUIDADO: PUEDE DEVOLVER NULL
+            if (row != null)
             {
-                return rows.Valor;
+                return row.Valor;
             }
             else
             {

@@ -132,9 +132,8 @@ namespace BotPlusApp.AccesoDB
             {
                 // Several sources can return the same document, for example a document linked both
                 // to the ingredient and to one of its ATC levels. Keeping the first row per
-                // IdDocumento removes those repeats before grouping. The doubled ToList only makes
-                // a second copy.
-                returnValue = returnValue.GroupBy(x => x.IdDocumento).Select(x => x.First()).ToList<Documento>().ToList<Documento>();
+                // IdDocumento removes those repeats before grouping.
+                returnValue = returnValue.GroupBy(x => x.IdDocumento).Select(x => x.First()).ToList<Documento>();
                 return OrganizaDocumentos(returnValue).ToList<DocumentosDeTipo>();
             }
             else
@@ -308,7 +307,7 @@ namespace BotPlusApp.AccesoDB
             {
                 // The repeats are removed across all components and the combination's groups
                 // together, so each IdDocumento appears once in the result.
-                returnValue = returnValue.GroupBy(x => x.IdDocumento).Select(x => x.First()).ToList<Documento>().ToList<Documento>();
+                returnValue = returnValue.GroupBy(x => x.IdDocumento).Select(x => x.First()).ToList<Documento>();
                 return OrganizaDocumentos(returnValue).ToList<DocumentosDeTipo>();
             }
             else
@@ -471,10 +470,7 @@ namespace BotPlusApp.AccesoDB
                             ,CODABUSO AS Id 
                             from ABUSOS WHERE CODABUSO = ?
                         ";
-            Psicotropo returnValue = db.Query<Psicotropo>(query,id).FirstOrDefault();
-
-
-            return returnValue;
+            return db.Query<Psicotropo>(query,id).FirstOrDefault();
         }
 
 
@@ -490,10 +486,7 @@ namespace BotPlusApp.AccesoDB
                             ,COD_DOPAJE AS Id 
                             from DOPAJE WHERE COD_DOPAJE = ?
                         ";
-            Psicotropo returnValue = db.Query<Psicotropo>(query, id).FirstOrDefault();
-
-
-            return returnValue;
+            return db.Query<Psicotropo>(query, id).FirstOrDefault();
         }
 
         /// <summary>
@@ -510,12 +503,12 @@ namespace BotPlusApp.AccesoDB
                             FROM SINONIM
                             WHERE SINONIM.CODACT = ?
                         ";
-            IEnumerable<CodigoValor> query2 = db.Query<CodigoValor>(query, id);
+            IEnumerable<CodigoValor> lisSinonimias = db.Query<CodigoValor>(query, id);
 
-            if (query2 != null)
+            if (lisSinonimias != null)
             {
                 // Only the names are returned. The CODSIN codes are read but dropped.
-                return query2.Select(item => item.Valor);
+                return lisSinonimias.Select(item => item.Valor);
             }
             return null;
         }
