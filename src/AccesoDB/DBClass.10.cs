@@ -491,9 +491,8 @@ namespace BotPlusApp.AccesoDB
                             FROM GruposATC
                             ORDER BY 2
                         ";
-            var res = db.Query<CodigoStrValorAux>(sql);
 
-            return res;
+            return db.Query<CodigoStrValorAux>(sql);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace BotPlusApp.AccesoDB
             List<ArbolCodigoStrValorAux> tree = new List<ArbolCodigoStrValorAux>();
             List<CodigoStrValorAux> codigosSinEncontrarPadre = new List<CodigoStrValorAux>();
             ArbolCodigoStrValorAux hoja;
-            ArbolCodigoStrValorAux item2;
+            ArbolCodigoStrValorAux padre;
 
             foreach (CodigoStrValorAux item in lista)
             {
@@ -31,27 +31,27 @@ namespace BotPlusApp.AccesoDB
                 }
                 else
                 {
-                    item2 = null;
+                    padre = null;
                     if (codigosEncadenados)
                     {
-                        item2 = EncuentraHojaPorCodigo(tree, item.AuxStr);
+                        padre = EncuentraHojaPorCodigo(tree, item.AuxStr);
                     }
                     else
                     {
-                        item2 = EncuentraHojaPorCodigo2(tree, item.AuxStr);
+                        padre = EncuentraHojaPorCodigoEnAnchura(tree, item.AuxStr);
                     }
 
-                    if (item2 == null)
+                    if (padre == null)
                     {
                         codigosSinEncontrarPadre.Add(item);
                     }
                     else
                     {
-                        if (item2.hijos == null)
+                        if (padre.hijos == null)
                         {
-                            item2.hijos = new List<ArbolCodigoStrValorAux>();
+                            padre.hijos = new List<ArbolCodigoStrValorAux>();
                         }
-                        item2.hijos.Add(GetHojaFromItem(item));
+                        padre.hijos.Add(GetHojaFromItem(item));
                     }
                 }
             }
@@ -72,27 +72,27 @@ namespace BotPlusApp.AccesoDB
                     }
                     else
                     {
-                        item2 = null;
+                        padre = null;
                         if (codigosEncadenados)
                         {
-                            item2 = EncuentraHojaPorCodigo(tree, item.AuxStr);
+                            padre = EncuentraHojaPorCodigo(tree, item.AuxStr);
                         }
                         else
                         {
-                            item2 = EncuentraHojaPorCodigo2(tree, item.AuxStr);
+                            padre = EncuentraHojaPorCodigoEnAnchura(tree, item.AuxStr);
                         }
 
-                        if (item2 == null)
+                        if (padre == null)
                         {
                             codigosSinEncontrarPadre.Add(item);
                         }
                         else
                         {
-                            if (item2.hijos == null)
+                            if (padre.hijos == null)
                             {
-                                item2.hijos = new List<ArbolCodigoStrValorAux>();
+                                padre.hijos = new List<ArbolCodigoStrValorAux>();
                             }
-                            item2.hijos.Add(GetHojaFromItem(item));
+                            padre.hijos.Add(GetHojaFromItem(item));
                         }
                     }
                 }
@@ -113,7 +113,7 @@ namespace BotPlusApp.AccesoDB
                 }
                 if (itemPadre == null)
                 {
-                    itemPadre = EncuentraHojaPorCodigo2(tree, item.AuxStr);
+                    itemPadre = EncuentraHojaPorCodigoEnAnchura(tree, item.AuxStr);
                 }
 
                 if (itemPadre != null)
@@ -201,7 +201,7 @@ namespace BotPlusApp.AccesoDB
         /// Each level list is searched whole before its children are queued, so the shallowest
         /// match is returned.
         /// </summary>
-        public static ArbolCodigoStrValorAux EncuentraHojaPorCodigo2(List<ArbolCodigoStrValorAux> tree, string codigo)
+        public static ArbolCodigoStrValorAux EncuentraHojaPorCodigoEnAnchura(List<ArbolCodigoStrValorAux> tree, string codigo)
         {
             ArbolCodigoStrValorAux padre = null;
 
@@ -216,9 +216,9 @@ namespace BotPlusApp.AccesoDB
                 padre = treeAux.Find(item => item.Codigo == codigo);
                 if (padre != null) break;
 
-                foreach (ArbolCodigoStrValorAux item2 in treeAux)
+                foreach (ArbolCodigoStrValorAux hoja in treeAux)
                 {
-                    if (item2.hijos != null) cola.Add(item2.hijos.ToList());
+                    if (hoja.hijos != null) cola.Add(hoja.hijos.ToList());
                 }
             }
 
@@ -257,8 +257,8 @@ namespace BotPlusApp.AccesoDB
         {
             string dbMedsUrl = "MedicamentosDB.db";
             if (db == null) db = GetDB(dbMedsUrl);
-            int num;
-            bool esNum = Int32.TryParse(txt, out num);
+            int codigo;
+            bool esNum = Int32.TryParse(txt, out codigo);
             List<ResultadoBusquedaBoPlusApp> aux = new List<ResultadoBusquedaBoPlusApp>();
             bool buscadoPorCodigo = false;
             if (esNum)
@@ -269,7 +269,7 @@ namespace BotPlusApp.AccesoDB
                 {
                     buscadoPorCodigo = true;
                     List<int> Esps = new List<int>();
-                    int espid = GetEspeunicByCodigo(num, db);
+                    int espid = GetEspeunicByCodigo(codigo, db);
                     if (espid > 0)
                     {
                         Esps.Add(espid);
@@ -295,7 +295,7 @@ namespace BotPlusApp.AccesoDB
             // rows are equal. Separately queried rows are different objects, so this may keep both
             // copies.
             aux = aux.Union(resultado5).ToList();
-            aux = aux.OrderBy((ResultadoBusquedaBoPlusApp o) => o.NombreCompleto).ToList();
+            aux = aux.OrderBy(o => o.NombreCompleto).ToList();
             return aux;
         }
 
@@ -392,7 +392,7 @@ namespace BotPlusApp.AccesoDB
             // ids. Each kept pair appends its CodigoY to the first result with that id, once only,
             // so a second fill of the same list adds nothing; a second result with the same id gets
             // nothing.
-            foreach (CodigoCodigo intolerancia in GetListaIdsMedicamentosIntolerancias().ToList().Where(intolerancia => res.AsEnumerable().Any(item => item.Id == intolerancia.CodigoX)).ToList())
+            foreach (CodigoCodigo intolerancia in GetListaIdsMedicamentosIntolerancias().ToList().Where(intolerancia => res.Any(item => item.Id == intolerancia.CodigoX)).ToList())
             {
                 ResultadoBusquedaBoPlusApp aux = res.First(x => x.Id == intolerancia.CodigoX);
 
@@ -400,14 +400,14 @@ namespace BotPlusApp.AccesoDB
                 {
                     aux.ListaIntolerancias = new List<int>();
                 }
-                if (!aux.ListaIntolerancias.Contains(Convert.ToInt32(intolerancia.CodigoY)))
-                    aux.ListaIntolerancias.Add(Convert.ToInt32(intolerancia.CodigoY));
+                if (!aux.ListaIntolerancias.Contains(intolerancia.CodigoY))
+                    aux.ListaIntolerancias.Add(intolerancia.CodigoY);
             }
             return res;
         }
         public static IEnumerable<ResultadoBusquedaBoPlusApp> RellenaIntoleranciasPA(IEnumerable<ResultadoBusquedaBoPlusApp> res)
         {
-            foreach (CodigoCodigo intolerancia in GetListaIdsPAsIntolerancias().ToList().Where(intolerancia => res.AsEnumerable().Any(item => item.Id == intolerancia.CodigoX)).ToList())
+            foreach (CodigoCodigo intolerancia in GetListaIdsPAsIntolerancias().ToList().Where(intolerancia => res.Any(item => item.Id == intolerancia.CodigoX)).ToList())
             {
                 ResultadoBusquedaBoPlusApp aux = res.First(x => x.Id == intolerancia.CodigoX);
 
@@ -415,8 +415,8 @@ namespace BotPlusApp.AccesoDB
                 {
                     aux.ListaIntolerancias = new List<int>();
                 }
-                if (!aux.ListaIntolerancias.Contains(Convert.ToInt32(intolerancia.CodigoY)))
-                    aux.ListaIntolerancias.Add(Convert.ToInt32(intolerancia.CodigoY));
+                if (!aux.ListaIntolerancias.Contains(intolerancia.CodigoY))
+                    aux.ListaIntolerancias.Add(intolerancia.CodigoY);
             }
             return res;
         }

@@ -177,7 +177,7 @@ namespace BotPlusApp.AccesoDB
             return result;
         }
 
-        public static IEnumerable<int> GetIdsPrinactByAna(int idAF, SQLiteConnection db = null)
+        public static IEnumerable<int> GetIdsPrinactByAna(int idAnalisis, SQLiteConnection db = null)
         {
             string dbName = "AnalisisDB.db";
             if (db == null)
@@ -185,7 +185,7 @@ namespace BotPlusApp.AccesoDB
 
             // Preparamos la consulta:
             string query = "Select IdPA as Codigo, '' AS Valor FROM AnalisisPact " +
-                            "WHERE IdAnalisis = " + idAF.ToString() + " GROUP BY IdPA ";
+                            "WHERE IdAnalisis = " + idAnalisis.ToString() + " GROUP BY IdPA ";
 
             var items = db.Query<CodigoValor>(query);
             if (items != null)
