@@ -1134,7 +1134,7 @@ public partial class MainPage : ContentPage
                                 int idMed = Convert.ToInt32(splitted[3]);
                                 int idEpigrafe = Convert.ToInt32(splitted[4]);
                                 var txt = DBClass.GetEpigrafe(idMed, idEpigrafe);
-                                txt.Texto = DBClass.GetTextoEigrafe(idEpigrafe, txt.IdsTextos);
+                                txt.Texto = DBClass.GetTextoEpigrafe(idEpigrafe, txt.IdsTextos);
                                 resjson = JsonConvert.SerializeObject(txt);
                             }
                             break;
@@ -1146,7 +1146,7 @@ public partial class MainPage : ContentPage
                                 int idMed = Convert.ToInt32(splitted[3]);
                                 int idEpigrafe = Convert.ToInt32(splitted[4]);
                                 var txt = DBClass.GetEpigrafePA(idMed, idEpigrafe);
-                                txt.Texto = DBClass.GetTextoEigrafe(idEpigrafe, txt.IdsTextos);
+                                txt.Texto = DBClass.GetTextoEpigrafe(idEpigrafe, txt.IdsTextos);
                                 resjson = JsonConvert.SerializeObject(txt);
                             }
                             break;

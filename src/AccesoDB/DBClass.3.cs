@@ -154,7 +154,7 @@ namespace BotPlusApp.AccesoDB
             // IdEpigrafe is the parent epigraph's code when there is one, and otherwise the
             // epigraph's own code. This is what lets sub-epigraphs be grouped under their parent.
             // Texto is the literal placeholder and not the real text; the real text is loaded
-            // later with GetTextoEigrafe using IdsTextos.
+            // later with GetTextoEpigrafe using IdsTextos.
             string quer = "SELECT " +
                 "CASE WHEN EPIPADRE.CODIEPIG IS NULL " +
                     "THEN EPIGRAFE.CODIEPIG " +
@@ -495,7 +495,7 @@ namespace BotPlusApp.AccesoDB
         /// they have a non-empty subtitle, by that subtitle wrapped in "####". With no ids, or no
         /// matching rows, the result is "".
         /// </summary>
-        public static string GetTextoEigrafe(int idEpigrafe, IEnumerable<int> ids)
+        public static string GetTextoEpigrafe(int idEpigrafe, IEnumerable<int> ids)
         {
             SQLiteConnection db = GetDB("Textos" + idEpigrafe + "DB.db");
             var tbTextosEpi = "TextosEpi" + idEpigrafe;

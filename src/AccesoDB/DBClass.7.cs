@@ -51,7 +51,7 @@ namespace BotPlusApp.AccesoDB
             // Doping text is epigraph 12. This assumes the epigraph lookup never returns null,
             // since its Texto is set without a check.
             EpigrafeTexto epigrafeText = GetEpigrafePA(id, 12, null); //DOPAJE
-            epigrafeText.Texto = GetTextoEigrafe(12, epigrafeText.IdsTextos);
+            epigrafeText.Texto = GetTextoEpigrafe(12, epigrafeText.IdsTextos);
             info.Textos = new List<EpigrafeTexto> { epigrafeText };
 
             return info;
@@ -81,7 +81,7 @@ namespace BotPlusApp.AccesoDB
 
                     EpigrafeTexto epigrafText = GetEpigrafePA(item.Codigo, 12, null);//DOPAJE
 
-                    epigrafText.Texto = GetTextoEigrafe(12, epigrafText.IdsTextos);
+                    epigrafText.Texto = GetTextoEpigrafe(12, epigrafText.IdsTextos);
                     // The heading is prefixed with the component name so that texts from different
                     // components can be told apart.
                     epigrafText.Epigrafe = item.Valor + ". " + dopaje.DescripcionPsicotropo;
