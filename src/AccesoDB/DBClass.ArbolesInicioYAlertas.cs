@@ -255,8 +255,8 @@ namespace BotPlusApp.AccesoDB
         /// </summary>
         public static IEnumerable<ResultadoBusquedaBoPlusApp> GetMedsBInicio(string txt, int opb = 1, SQLiteConnection db = null)
         {
-            string dbMedsUrl = "MedicamentosDB.db";
-            if (db == null) db = GetDB(dbMedsUrl);
+            string dbName = "MedicamentosDB.db";
+            if (db == null) db = GetDB(dbName);
             int codigo;
             bool esNum = Int32.TryParse(txt, out codigo);
             List<ResultadoBusquedaBoPlusApp> aux = new List<ResultadoBusquedaBoPlusApp>();
@@ -301,8 +301,8 @@ namespace BotPlusApp.AccesoDB
 
         public static int GetEspeunicByCodigo(int codigo, SQLiteConnection db = null)
         {
-            string dbMedsUrl = "MedicamentosDB.db";
-            if (db == null) db = GetDB(dbMedsUrl);
+            string dbName = "MedicamentosDB.db";
+            if (db == null) db = GetDB(dbName);
 
             // Matches either the stored code itself or the stored code without its last digit.
             // Example: a stored 7-digit 6543210 matches an input of 654321 through integer
@@ -321,8 +321,8 @@ namespace BotPlusApp.AccesoDB
 
         public static IEnumerable<ResultadoBusquedaBoPlusApp> GetMedicamentosFromNumReg(string numReg, SQLiteConnection db = null)
         {
-            string dbMedsUrl = "MedicamentosDB.db";
-            if (db == null) db = GetDB(dbMedsUrl);
+            string dbName = "MedicamentosDB.db";
+            if (db == null) db = GetDB(dbName);
 
             // Inputs of four or more characters become a prefix match, for example "1234" becomes
             // "1234%". Shorter inputs must equal the trimmed NumRegistro exactly, which keeps one-
@@ -348,8 +348,8 @@ namespace BotPlusApp.AccesoDB
         /// </summary>
         public static IEnumerable<CodigoCodigo> GetListaIdsMedicamentosIntolerancias(SQLiteConnection db = null)
         {
-            string dbUrl = "IntoleranciasDB.db";
-            if (db == null) db = GetDB(dbUrl);
+            string dbName = "IntoleranciasDB.db";
+            if (db == null) db = GetDB(dbName);
 
             string query = @" SELECT IdMedicamento AS CodigoX
                             , IdIntolerancia AS CodigoY
@@ -374,8 +374,8 @@ namespace BotPlusApp.AccesoDB
         /// </summary>
         public static IEnumerable<CodigoCodigo> GetListaIdsPAsIntolerancias(SQLiteConnection db = null)
         {
-            string dbUrl = "IntoleranciasDB.db";
-            if (db == null) db = GetDB(dbUrl);
+            string dbName = "IntoleranciasDB.db";
+            if (db == null) db = GetDB(dbName);
 
             string query = @" SELECT IdPA AS CodigoX
                             , IdIntolerancia AS CodigoY
@@ -465,8 +465,8 @@ namespace BotPlusApp.AccesoDB
                     SQLiteConnection db = null)
 
         {
-            string dbMedsUrl = "DatosFarmaDB.db";
-            if(db == null) db = GetDB(dbMedsUrl);
+            string dbName = "DatosFarmaDB.db";
+            if(db == null) db = GetDB(dbName);
 
             // Both IN lists are concatenated into the SQL text. When espeunics is empty the clause
             // becomes "IN ()", which SQLite accepts and which matches nothing.
@@ -491,8 +491,8 @@ namespace BotPlusApp.AccesoDB
             int id = 0,
             SQLiteConnection db = null)
         {
-            string dbMedsUrl = "MultimediaDB.db";
-            if (db == null) db = GetDB(dbMedsUrl);
+            string dbName = "MultimediaDB.db";
+            if (db == null) db = GetDB(dbName);
 
             // With id 0, documents of the given types are filtered by creation date, sini
             // inclusive and sfin exclusive. The strings are yyyyMMdd and are compared as text
@@ -611,8 +611,8 @@ namespace BotPlusApp.AccesoDB
 
         public static IEnumerable<CodigoValor> GetNombresMedsAsCodigoValor(SQLiteConnection db = null)
         {
-            string dbMedsUrl = "MedicamentosDB.db";
-            if (db == null) db = GetDB(dbMedsUrl);
+            string dbName = "MedicamentosDB.db";
+            if (db == null) db = GetDB(dbName);
 
             // Gives one entry per distinct full name, using the highest Id when the name is
             // shared. Grouping uses the untrimmed name, so names that differ only by trailing
@@ -627,8 +627,8 @@ namespace BotPlusApp.AccesoDB
 
         public static IEnumerable<CodigoValor> GetNombresPAsAsCodigoValor(SQLiteConnection db = null)
         {
-            string dbMedsUrl = "PActivosDB.db";
-            if (db == null) db = GetDB(dbMedsUrl);
+            string dbName = "PActivosDB.db";
+            if (db == null) db = GetDB(dbName);
 
             string query = @"Select codact AS CODIGO, rtrim(denofi) AS VALOR from PActivos
 	                            ORDER BY DENOFI
