@@ -628,12 +628,12 @@ static partial class DBClass
             {
                 // GetExcipientes is called here without db, so it opens its own connection to
                 // ComposicionesDB.db and does not use the one passed in.
-                var comuns = GetExcipientes(compos.IdCompos);
-                compos.Excipientes = comuns.Union(GetExcipientes(grupos.ElementAt(0).IdGrupo));
+                var comunes = GetExcipientes(compos.IdCompos);
+                compos.Excipientes = comunes.Union(GetExcipientes(grupos.ElementAt(0).IdGrupo));
                 compos.NombreExcipientes = "Excipientes " + grupos.ElementAt(0).Titulo;
                 if (grupos.ToList().Count > 1)
                 {
-                    compos.ExcipientesB = comuns.Union(GetExcipientes(grupos.ElementAt(1).IdGrupo));
+                    compos.ExcipientesB = comunes.Union(GetExcipientes(grupos.ElementAt(1).IdGrupo));
                     compos.NombreExcipientesB = "Excipientes " + grupos.ElementAt(1).Titulo;
                 }
             }
