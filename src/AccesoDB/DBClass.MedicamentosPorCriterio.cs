@@ -229,7 +229,7 @@ namespace BotPlusApp.AccesoDB
         }
 
         /// <summary>
-        /// The id list must be non-empty; otherwise the inner "IN ()" is invalid SQL. A medicine
+        /// An empty id list gives an inner "IN ()", which SQLite accepts and which matches nothing. A medicine
         /// can appear once per matching composition, so ids may repeat, but the later "id in (...)"
         /// select collapses them.
         /// </summary>
@@ -464,8 +464,7 @@ namespace BotPlusApp.AccesoDB
             List<int> listaIDsPAs = GetPAsConTexto(idsIndicFiltrado, db).ToList();
 
             List<ResultadoBusquedaBoPlusApp> result = new List<ResultadoBusquedaBoPlusApp>();
-            // With no matching medicines the ids list is empty and the IN clause becomes invalid
-            // SQL.
+            // With no matching medicines the ids list is empty and the IN clause matches nothing.
             var ListaMeds = GetMedsByListaIDs(listaIDsMeds).ToList();
             if (ListaMeds != null)
             {
@@ -489,14 +488,14 @@ namespace BotPlusApp.AccesoDB
         {
             // Ascendants are used here so contraindications declared for broader parent diseases
             // also match.
-            var idsIndicFiltrado = GetTextosContraindicaciones(GetIdsAscendientes(id, 4));
+            var idsTextosFiltrado = GetTextosContraindicaciones(GetIdsAscendientes(id, 4));
 
             string dbName = "EpigrafesDB.db";
             if (db == null)
                 db = GetDB(dbName);
 
-            List<int> listaIDsMeds = GetMedsConTexto(idsIndicFiltrado, db).ToList();
-            List<int> listaIDsPAs = GetPAsConTexto(idsIndicFiltrado, db).ToList();
+            List<int> listaIDsMeds = GetMedsConTexto(idsTextosFiltrado, db).ToList();
+            List<int> listaIDsPAs = GetPAsConTexto(idsTextosFiltrado, db).ToList();
 
             List<ResultadoBusquedaBoPlusApp> result = new List<ResultadoBusquedaBoPlusApp>();
             var ListaMeds = GetMedsByListaIDs(listaIDsMeds).ToList();
@@ -520,14 +519,14 @@ namespace BotPlusApp.AccesoDB
 
         public static IEnumerable<ResultadoBusquedaBoPlusApp> GetMedsPrecaucion(int id, SQLiteConnection db = null)
         {
-            var idsIndicFiltrado = GetTextosPrecauciones(GetIdsAscendientes(id, 4));
+            var idsTextosFiltrado = GetTextosPrecauciones(GetIdsAscendientes(id, 4));
 
             string dbName = "EpigrafesDB.db";
             if (db == null)
                 db = GetDB(dbName);
 
-            List<int> listaIDsMeds = GetMedsConTexto(idsIndicFiltrado, db).ToList();
-            List<int> listaIDsPAs = GetPAsConTexto(idsIndicFiltrado, db).ToList();
+            List<int> listaIDsMeds = GetMedsConTexto(idsTextosFiltrado, db).ToList();
+            List<int> listaIDsPAs = GetPAsConTexto(idsTextosFiltrado, db).ToList();
 
             List<ResultadoBusquedaBoPlusApp> result = new List<ResultadoBusquedaBoPlusApp>();
             var ListaMeds = GetMedsByListaIDs(listaIDsMeds).ToList();
@@ -551,14 +550,14 @@ namespace BotPlusApp.AccesoDB
 
         public static IEnumerable<ResultadoBusquedaBoPlusApp> GetMedsRAdversas(int id, SQLiteConnection db = null)
         {
-            var idsIndicFiltrado = GetTextosRAdversas(GetIdsDescendientes(id, 4));
+            var idsTextosFiltrado = GetTextosRAdversas(GetIdsDescendientes(id, 4));
 
             string dbName = "EpigrafesDB.db";
             if (db == null)
                 db = GetDB(dbName);
 
-            List<int> listaIDsMeds = GetMedsConTexto(idsIndicFiltrado, db).ToList();
-            List<int> listaIDsPAs = GetPAsConTexto(idsIndicFiltrado, db).ToList();
+            List<int> listaIDsMeds = GetMedsConTexto(idsTextosFiltrado, db).ToList();
+            List<int> listaIDsPAs = GetPAsConTexto(idsTextosFiltrado, db).ToList();
 
             List<ResultadoBusquedaBoPlusApp> result = new List<ResultadoBusquedaBoPlusApp>();
             var ListaMeds = GetMedsByListaIDs(listaIDsMeds).ToList();
@@ -587,7 +586,7 @@ namespace BotPlusApp.AccesoDB
             if (db == null)
                 db = GetDB(dbName);
 
-            // The ids must be non-empty; an empty sequence produces "IN ()" and the query fails.
+            // An empty sequence produces "IN ()", which SQLite accepts and which matches nothing.
             string query = @"SELECT * FROM MEDICAMENTOS WHERE id in (" + String.Join(",", ids) + ") ORDER BY NombreCompleto ";
 
             var meds = db.Query<ResultadoBusquedaBoPlusApp>(query).ToList();
